@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+public class LoadingPanel : BasePanel
+{
+
+}

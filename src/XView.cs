@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class XView : MonoBehaviour
+{
+    internal abstract void ViewInit();
+}
