@@ -18,4 +18,9 @@ public class CardTypeConfig
         }
             return list;
     }
+
+    public static List<CardVO> getCardList()
+    {
+        return cardList;
+    }
 }

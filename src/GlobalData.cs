@@ -10,7 +10,7 @@ public class GlobalData
     public static VersionVO VERSIONVO = getCurrent();
     public static int TIMER = 30;
 
-    public static string ip = "203.0.113.10/gtl";
+    public static string ip = Environment.GetEnvironmentVariable("GAME_SERVER_IP") ?? "203.0.113.10/gtl";
 
 
 

@@ -132,12 +132,12 @@ public class StartPanel : BasePanel
 
     public IEnumerator installPkg(VersionVO curr)
     {
-        UnityWebRequest www = UnityWebRequest.Get(curr.packageUrl);
+        UnityWebRequest www = UnityWebRequest.Get(curr.packagePath);
         www.downloadHandler = new DownloadHandlerBuffer();
         www.SendWebRequest();
         while (!www.isDone)
         {
-            loadText.text = "已经下载：" + StrUtil.devide(www.downloadedBytes, 1048576) + "M";
+            loadText.text = "已经下载：" + StrUtil.devide((int)www.downloadedBytes, 1048576) + "M";
             yield return null;
         }
 
