@@ -56,6 +56,7 @@ public class Client
     /// <summary>A fresh start: the server's rooms and users, the game's statics, the scene and the saved files.</summary>
     public static Client Boot(string savedUser = null)
     {
+        WebSocketService.Instance.close(); // the last test's socket: its close must not reach this test
         ResetServer();
         ResetStatics();
         Engine.Reset();
