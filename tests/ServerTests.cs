@@ -64,6 +64,8 @@ public class ServerTests
             G.Accounts.First(a => a.vo.email == "alice").unlocked = 3;
         }
         client.Login("alice");
+        // MapRandom's OnEnable, on the main panel's first enable, leaves one of its three maps
+        Assert.Single(client.Get<MapRandom>("mapRandom").renders, r => r.activeSelf);
         client.Until(() => GlobalData.TIMER == 45 && GlobalData.MYSTORYIDX != null && GlobalData.dictMap.Count > 0
             && GlobalData.talkNormalMap.Count > 0, "the dicts and stories");
         Assert.Equal(new[] { "reimu", "marisa", "scientist", "businessman", "idol" }, GlobalData.dictMap.Keys);
