@@ -15,6 +15,7 @@ public static class HostProgram
 {
     public static int Main(string[] args)
     {
+        if (args.Contains("--properties")) { Properties.Main(args); return 0; }
         Console.OutputEncoding = Encoding.UTF8;
         int server = Array.IndexOf(args, "--server");
         if (server >= 0) StartServer(args.ElementAtOrDefault(server + 1) ?? "5080");

@@ -12,6 +12,6 @@ public class UIGyro : MonoBehaviour
 
     private void Change(float value)
     {
-        this.transform.localPosition = new Vector3(value, transform.localPosition.x);
+        this.transform.localPosition = new Vector3(transform.localPosition.x, value);
     }
 }

@@ -117,6 +117,7 @@ namespace UnityEngine
             pointer = new PointerEventData(EventSystem.current) { position = ScreenPosition(go) };
             isDown = true;
             Input.mouse[0] = true;
+            if (Input.touches.Length == 0) Input.touches = new[] { new Touch { position = pointer.position, phase = TouchPhase.Began } }; // on the phone a press is a touch
             EventSystem.current?.SetSelectedGameObject(go);
             pressed = Handler<IPointerDownHandler>(go) ?? Handler<IPointerClickHandler>(go);
             var ev = pointer;
