@@ -2,6 +2,7 @@
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 namespace GameTests;
 
@@ -9,7 +10,8 @@ using Xunit;
 
 public class SceneTests
 {
-    // LAYOUTS.md §1a/§1b: every prefab the code loads, and the fields LAYOUTS calls unused (or filled by the code).
+    // LAYOUTS.md §1a/§1b: every prefab the code loads; then the fields no code reads (LAYOUTS, StoryComponent.scrollRect)
+    // and those the code fills itself.
     static readonly string[] Prefabs =
     {
         "panels/StartPanel", "panels/LoginPanel", "panels/RegisterPanel", "panels/LoadingPanel", "panels/MainPanel",
@@ -25,6 +27,8 @@ public class SceneTests
     {
         "LoginPanel.LoginBtn", "UserInfoView.userInfoPlayer", "HandCardView.cancelSkill", "HandCardView.group2",
         "GamePlayYzPanel.images", "CardItemView.myMask", "UIGyro.mManager", "UIGyro1.mManager",
+        "StoryComponent.scrollRect", "PlayerItemView.parent", "CardGroupView.group1CountText", "CardTurnItem.front",
+        "CardTurnItem.parent", "HandCardView.ctrl", "HandCardController.view", "CardItemController.parent", "CardItemView.parent",
     };
 
     [Fact]
@@ -37,8 +41,9 @@ public class SceneTests
         {
             GameObject prefab = Resources.Load<GameObject>(path);
             Assert.True(prefab != null, path);
-            GameObject go = Object.Instantiate(prefab, canvas);
-            foreach (MonoBehaviour script in go.GetComponentsInChildren<MonoBehaviour>(true))
+            GameObject go = Object.Instantiate(prefab);
+            go.transform.SetParent(canvas, false);
+            foreach (MonoBehaviour script in Scripts(go.transform))
                 for (Type t = script.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
@@ -51,15 +56,18 @@ public class SceneTests
             Object.Destroy(go);
             Engine.Step(0.05f);
         }
-        Assert.Empty(unbound);
+        Assert.True(unbound.Count == 0, string.Join("\n", unbound.Distinct()));
     }
 
-    static Client EnterAs(string user)
+    static IEnumerable<MonoBehaviour> Scripts(Transform t) =>
+        t.gameObject.components.OfType<MonoBehaviour>().Concat(Enumerable.Range(0, t.childCount).SelectMany(i => Scripts(t.GetChild(i))));
+
+    static Client EnterAs(string user, string panel = "main")
     {
         Client client = Client.Boot(savedUser: user);
         client.Until(() => client.Shows("enterGame"), "the enter button");
         client.Click("enterGame");
-        client.Until(() => UIManager.Instance.IsPanel("main"), "the main panel");
+        client.Until(() => UIManager.Instance.IsPanel(panel), panel);
         return client;
     }
 
@@ -110,18 +118,19 @@ public class SceneTests
             Assert.Equal("rule2", image.GetComponent<Image>().sprite.name);
             client.Click("image");
             Engine.Drag(image, Engine.ScreenPosition(image) + new Vector2(100, 50));
-            Assert.Equal(new Vector2(100, 50), image.GetComponent<RectTransform>().anchoredPosition);
+            Vector2 moved = image.GetComponent<RectTransform>().anchoredPosition; // the part after the drag began
+            Assert.True(moved.x >= 80 && moved.y == moved.x / 2, moved.ToString());
             Engine.SetTouches(new Touch { position = new Vector2(100, 100), phase = TouchPhase.Moved }, new Touch { position = new Vector2(300, 300), phase = TouchPhase.Moved });
             client.Frames(1);
             Assert.Equal(1.02f, image.transform.localScale.x, 3);
             client.Click("close");
             Assert.False(image.activeInHierarchy);
 
-            client = EnterAs("newbie");
-            client.Until(() => UIManager.Instance.IsPanel("gameStory"), "the story");
+            WebSocketService.Instance.AntiInit(); // the next boot closes this socket: no late "网络断开"
+            client = EnterAs("newbie", "gameStory");
             Text story = client.Get<Text>("storyText");
             client.Wait(20);
-            Assert.InRange(story.text.Length, 25, 40);
+            Assert.InRange(story.text.Length, 40, 48); // DOTween eases OutQuad: 3/4 of the text at half time
             client.Wait(21);
             Assert.EndsWith("找到回去的路……", story.text);
         }
