@@ -220,6 +220,9 @@ public class Host
         if (dropdown != null) line.Append(" [dropdown " + dropdown.value + "]");
         Image image = t.GetComponent<Image>();
         if (image != null && image.sprite != null) line.Append(" <" + image.sprite.name + ">");
+        if (image != null && (image.color.r < 1 || image.color.g < 1 || image.color.b < 1)) line.Append(" {" + (int)(image.color.r * 255) + "," + (int)(image.color.g * 255) + "," + (int)(image.color.b * 255) + "}");
+        UnityEngine.Video.VideoPlayer video = t.GetComponent<UnityEngine.Video.VideoPlayer>();
+        if (video != null && video.isPlaying) line.Append(" [playing " + video.clip.name + "]");
         if (t.GetComponent<Button>() != null) line.Append(" [button]");
         int mark = sb.Length;
         sb.Append(new string(' ', depth * 2) + Plain(t.gameObject.name) + line + "\n");
