@@ -55,7 +55,7 @@ public class LobbyTests
         client.Click("skipBtn");
         client.Until(() => UIManager.Instance.IsPanel("main"), "main after skip");
         Assert.Equal(1, GlobalData.USERVO.chapter);
-        Assert.Contains("\"chapter\":1", Client.Get("/test/state").Split("newbie")[1].Split('}')[0] + "}");
+        Assert.Equal(1, G.Accounts.First(a => a.vo.email == "newbie").vo.chapter);
     }
 
     [Fact]
