@@ -166,8 +166,8 @@ public class Host
     }
 
     /// <summary>
-    /// An active object by the end of its path ("loginBtn", "LoginPanel/loginBtn"); "(Clone)" may be left
-    /// out. Where several match, the one in the top-most panel or overlay.
+    /// An active object by the end of its path ("loginBtn", "LoginPanel/loginBtn", "handView/#2" for the third
+    /// child); "(Clone)" may be left out. Where several match, the one in the top-most panel or overlay.
     /// </summary>
     public static GameObject Find(string path)
     {
@@ -178,7 +178,7 @@ public class Host
             Transform t = go.transform;
             bool match = true;
             for (int i = parts.Length - 1; i >= 0 && match; i--, t = t.parent)
-                match = t != null && Plain(t.gameObject.name) == parts[i];
+                match = t != null && (Plain(t.gameObject.name) == parts[i] || parts[i] == "#" + t.GetSiblingIndex());
             if (match) found = go;
         }
         return found ?? throw new Exception("no active object " + path);
