@@ -202,6 +202,7 @@ namespace DG.Tweening
     {
         public static Sequence Append(this Sequence sequence, Tween tween)
         {
+            if (sequence.killed) return sequence; // as DOTween: a killed sequence refuses it; the tween plays on its own
             tween.inSequence = true;
             sequence.items.Add(tween);
             return sequence;
