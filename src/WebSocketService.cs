@@ -106,7 +106,8 @@ public class WebSocketService
                 catch (Exception)
                 {
                     Debug.Log("重连中...");
-                    Init();
+                    // Unity only logged an exception that escaped a thread; .NET would end the process.
+                    try { Init(); } catch (Exception e) { Debug.LogError(e); }
                     break;
                 }
             }
