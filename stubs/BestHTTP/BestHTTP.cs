@@ -29,6 +29,11 @@ namespace BestHTTP
         readonly HTTPMethods method;
         readonly OnRequestFinishedDelegate callback;
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
+        readonly int generation = Engine.Generation;
+
+        // Runs on the main thread, unless the engine was reset since this request was made.
+        internal static void Post(int generation, Action action) => Engine.Post(() => { if (generation == Engine.Generation) action(); });
+        void Post(Action action) => Post(generation, action);
 
         public byte[] RawData { get; set; }
         public HTTPResponse Response { get; internal set; }
@@ -70,7 +75,7 @@ namespace BestHTTP
                 {
                     Response = null;
                 }
-                Engine.Post(() => callback?.Invoke(this, Response));
+                Post(() => callback?.Invoke(this, Response));
             });
             return this;
         }
@@ -90,6 +95,8 @@ namespace BestHTTP.WebSocket
         readonly ClientWebSocket socket = new ClientWebSocket();
         readonly SemaphoreSlim sending = new SemaphoreSlim(1, 1);
         bool closing;
+        readonly int generation = Engine.Generation;
+        void Post(Action action) => HTTPRequest.Post(generation, action);
 
         public OnWebSocketOpenDelegate OnOpen;
         public OnWebSocketMessageDelegate OnMessage;
@@ -117,11 +124,11 @@ namespace BestHTTP.WebSocket
                 {
                     if (socket.HttpStatusCode != 0)
                         InternalRequest.Response = new HTTPResponse { StatusCode = (int)socket.HttpStatusCode, Message = socket.HttpStatusCode.ToString() };
-                    Engine.Post(() => OnError?.Invoke(this, ex));
+                    Post(() => OnError?.Invoke(this, ex));
                     return;
                 }
                 InternalRequest.Response = new HTTPResponse { StatusCode = (int)socket.HttpStatusCode, Message = "Switching Protocols" };
-                Engine.Post(() => OnOpen?.Invoke(this));
+                Post(() => OnOpen?.Invoke(this));
                 await Receive();
             });
         }
@@ -146,17 +153,17 @@ namespace BestHTTP.WebSocket
                         string reason = socket.CloseStatusDescription;
                         if (socket.State == WebSocketState.CloseReceived)
                             await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
-                        Engine.Post(() => OnClosed?.Invoke(this, code, reason));
+                        Post(() => OnClosed?.Invoke(this, code, reason));
                         return;
                     }
                     string text = Encoding.UTF8.GetString(data.ToArray());
-                    Engine.Post(() => OnMessage?.Invoke(this, text));
+                    Post(() => OnMessage?.Invoke(this, text));
                 }
             }
             catch (Exception ex)
             {
                 if (!closing)
-                    Engine.Post(() => OnError?.Invoke(this, ex));
+                    Post(() => OnError?.Invoke(this, ex));
             }
         }
 

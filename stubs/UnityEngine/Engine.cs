@@ -23,6 +23,8 @@ namespace UnityEngine
         public static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static event Action FrameUpdate;
         public static event Action OnReset;
+        // Counts the resets: a reset is a new start, which no request of the one before answers.
+        public static int Generation { get; private set; }
 
         internal static readonly List<Transform> roots = new List<Transform>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
@@ -77,6 +79,7 @@ namespace UnityEngine
             coroutines.Clear();
             while (posted.TryDequeue(out _)) { }
             frame = 0;
+            Generation++;
             Time.time = Time.deltaTime = 0;
             Input.Clear();
             EventSystem.systems.Clear();

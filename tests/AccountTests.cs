@@ -1,0 +1,122 @@
+// J2 update, J3 login, J4 register, J27 connection loss.
+namespace GameTests;
+
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class AccountTests
+{
+    static void Online(Client client) => client.Until(() => Client.Get("/test/state").Contains("\"online\":true"), "the socket");
+
+    static string Saved() => File.ReadAllText(Path.Combine(Application.persistentDataPath, "system.properties"));
+
+    [Fact]
+    public void NewerVersionOffersTheUpdateWhichDownloadsAndAsksThePhoneToInstall()
+    {
+        System.Environment.SetEnvironmentVariable("GAME_SERVER_VERSION", "0.1.14");
+        try
+        {
+            Client client = Client.Boot();
+            client.Until(() => client.Shows("updateText"), "the update dialog");
+            Assert.Equal("新版本是V0.1.14，需要消耗0.00M流量\r\n建议连接WIFI后下载", client.Get<UnityEngine.UI.Text>("updateText").text);
+            client.Click("cancelBtn");
+            Assert.True(UIManager.Instance.IsPanel("login"));
+
+            client = Client.Boot();
+            GlobalData.ISTEST = true;
+            client.Until(() => client.Shows("updateText"), "the update dialog");
+            client.Click("updateBtn");
+            client.Until(() => TestPanel.Instance.info.text.Contains("安装失败：The package at"), "the phone's answer in TestPanel");
+            string apk = Assert.Single(Directory.GetFiles(Application.persistentDataPath, "*.apk"));
+            Assert.Equal(2048, new FileInfo(apk).Length);
+            Assert.Contains("本地目录：" + apk, TestPanel.Instance.info.text);
+        }
+        finally { System.Environment.SetEnvironmentVariable("GAME_SERVER_VERSION", null); }
+    }
+
+    [Fact]
+    public void LoginChecksLocallyShowsTheServersRefusalAndSavesTheCredentials()
+    {
+        Client client = Client.Boot();
+        client.Until(() => UIManager.Instance.IsPanel("login"), "the login panel");
+        client.Type("usernameInput", "al");
+        client.Type("passwordInput", "123456");
+        client.Click("LoginBtn");
+        client.Type("usernameInput", "alice");
+        client.Type("passwordInput", "");
+        client.Run("key Return");
+        client.Wait(1);
+        Assert.True(UIManager.Instance.IsPanel("login"));
+        Assert.DoesNotContain("alice", Saved());
+
+        client.Type("passwordInput", "wrong");
+        client.Click("LoginBtn");
+        client.Until(() => client.Shows("用户名或密码错误"), "the server's message");
+        Assert.Contains("password=wrong", Saved());
+        client.Click("yes");
+        Assert.True(UIManager.Instance.IsPanel("login"));
+
+        client.Run("key Tab");
+        client.Frames(1);
+        Assert.Equal("passwordInput", EventSystem.current.currentSelectedGameObject.name);
+        client.Click("rememberMeBtn");
+        client.Type("passwordInput", "123456");
+        client.Run("key Return");
+        client.Until(() => UIManager.Instance.IsPanel("main"), "the main panel");
+        Assert.Contains("username=alice", Saved());
+        Assert.Matches("password=\r?\n", Saved());
+    }
+
+    [Fact]
+    public void RegisterChecksTheFormAndTheServerRefusesTheKey()
+    {
+        Client client = Client.Boot();
+        client.Until(() => UIManager.Instance.IsPanel("login"), "the login panel");
+        client.Click("registerBtn");
+        client.Click("RegisterPanel/registerBtn");
+        Assert.True(client.Shows("请勾选并同意左侧的软件声明"));
+        client.Click("yes");
+        client.Click("agreeBtn");
+        client.Type("RegisterPanel/usernameInput", "zoe");
+        client.Click("RegisterPanel/registerBtn");
+        Assert.True(client.Shows("表单项有空值，请不要空着"));
+        client.Click("yes");
+        client.Type("emailInput", "zoe@x.cn");
+        client.Type("RegisterPanel/passwordInput", "abc123");
+        client.Type("password2Input", "abc124");
+        client.Type("cdkeyInput", "AAAA-BBBB");
+        client.Click("RegisterPanel/registerBtn");
+        Assert.True(client.Shows("两次输入的密码不一致"));
+        client.Click("yes");
+        client.Type("password2Input", "abc123");
+        client.Click("RegisterPanel/registerBtn");
+        client.Until(() => client.Shows("注册失败"), "the refusal");
+        Assert.True(client.Shows("激活码无效"));
+        Assert.DoesNotContain("zoe", Client.Get("/test/state"));
+    }
+
+    [Fact]
+    public void LosingTheSocketLeadsBackToStartWithTheUserReset()
+    {
+        Client client = Client.Boot();
+        client.Login("alice");
+        Online(client);
+        Client.Post("/test/close?email=alice", "");
+        client.Until(() => client.Shows("网络断开，请重新连接！"), "the closed notice");
+        client.Click("yes");
+        Assert.True(UIManager.Instance.IsPanel("start"));
+        Assert.Null(GlobalData.USERVO);
+
+        // The saved account's enter button logs in again; a dropped connection is a failure.
+        client.Until(() => client.Shows("enterGame"), "the enter button");
+        client.Click("enterGame");
+        Online(client);
+        Client.Post("/test/close?email=alice&abort=1", "");
+        client.Until(() => client.Shows("网络连接失败，请重新连接！"), "the failure notice");
+        client.Click("yes");
+        Assert.True(UIManager.Instance.IsPanel("start"));
+        Assert.Null(GlobalData.USERVO);
+    }
+}
