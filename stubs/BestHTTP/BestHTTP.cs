@@ -110,8 +110,6 @@ namespace BestHTTP.WebSocket
             this.uri = uri;
             InternalRequest = new HTTPRequest(uri);
             socket.Options.CollectHttpResponseDetails = true;
-            // A reset engine is a new run of the app: the old run's socket ends without callbacks.
-            Engine.OnReset += () => { OnOpen = null; OnMessage = null; OnError = null; OnClosed = null; closing = true; socket.Abort(); };
         }
 
         public void Open()

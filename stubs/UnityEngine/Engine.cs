@@ -24,7 +24,7 @@ namespace UnityEngine
         public static event Action FrameUpdate;
         public static event Action OnReset;
         // Counts the resets: a reset is a new start, which no request of the one before answers.
-        public static int Generation { get; private set; }
+        internal static int Generation { get; private set; }
 
         internal static readonly List<Transform> roots = new List<Transform>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
