@@ -5,14 +5,24 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class GameStatusTests
+public class GameStatusTests : IDisposable
 {
+    Client client;
+
+    /// <summary>Closes alice's socket and lets this client take the close, so no late close reaches the next test's boot.</summary>
+    public void Dispose()
+    {
+        if (client == null) return;
+        Client.Post("/test/close?email=alice", "");
+        client.Until(() => client.Shows("网络断开"), "the socket closed");
+    }
+
     const string Hand = "[{\"code\":\"CD\",\"color\":\"blue\"},{\"code\":\"FY\",\"color\":\"blue\"},{\"code\":\"CG\",\"color\":\"red\"},{\"code\":\"TX\",\"color\":\"red\"}]";
 
     /// <summary>alice starts an adventure with 4 AI players; her hand is set to Hand.</summary>
-    static Client Started()
+    Client Started()
     {
-        Client client = Client.Boot();
+        client = Client.Boot();
         client.Login("alice");
         client.Click("adventureBtn");
         client.Until(() => client.Shows("confirmBtn"), "the identity panel");
@@ -55,7 +65,7 @@ public class GameStatusTests
     [Fact]
     public void EachStatusOpensItsDialogOrButtonAndSendsTheChosenCards()
     {
-        Client client = Started();
+        Started();
         string ai1 = GlobalData.ROOMOBJ.playerList[1].userVO.wsid;
 
         client.Click("group2");
@@ -113,7 +123,7 @@ public class GameStatusTests
     [Fact]
     public void AnimationsFlyBetweenPositionsAndMessagesShowTipsPlaySoundAndReplaceTheUser()
     {
-        Client client = Started();
+        Started();
         string me = GlobalData.USERVO.wsid, ai1 = GlobalData.ROOMOBJ.playerList[1].userVO.wsid;
 
         Client.Push("alice", "ANIM_MOVE_CARD", "{\"from\":\"1\",\"to\":\"" + ai1 + "\",\"fromStatus\":203,\"cardList\":[{\"code\":\"FY\"}]}");
@@ -146,7 +156,7 @@ public class GameStatusTests
     [Fact]
     public void GameOverShowsTheAnimationThenTheRankingAndBackClosesItTheTimersAndTheMusic()
     {
-        Client client = Started();
+        Started();
         string ai1 = GlobalData.ROOMOBJ.playerList[1].userVO.wsid;
         Client.Push("alice", "ROOM_START_TIMER", "{\"wsid\":\"" + ai1 + "\",\"size\":20}");
         client.Until(() => client.Shows("timerText \"19\""), "the seat timer");
@@ -175,7 +185,7 @@ public class GameStatusTests
     [Fact]
     public void TheBgmButtonPausesAndPlaysTheMusicAndChangesColour()
     {
-        Client client = Started();
+        Started();
         Image button = client.Get<Image>("bgmBtn");
         client.Wait(1);
         Assert.True(SoundConfig.Instance.bgm.isPlaying);
