@@ -24,6 +24,7 @@ public class GameStatusTests : IDisposable
     {
         client = Client.Boot();
         client.Login("alice");
+        client.Until(() => GlobalData.dictList.Count > 0, "the identity dict"); // the identity panel reads it on enter
         client.Click("adventureBtn");
         client.Until(() => client.Shows("confirmBtn"), "the identity panel");
         client.Click("confirmBtn");
