@@ -55,7 +55,7 @@ public class FileUtil : MonoBehaviour
     {
         System.IO.FileInfo fi = new System.IO.FileInfo(filename);
         // FileInfo.Create makes a new file or truncates an existing one to zero length.
-        fi.Create();
+        fi.Create().Close();
     }
 
     /// <summary>
