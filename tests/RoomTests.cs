@@ -26,10 +26,17 @@ public class RoomTests
 
     static string Text(Client c, string path) => On(c, path) ? c.Get<Text>(path).text : null;
 
+    // The main panel opens on the socket, before the dicts the identity panel and the seats read.
+    static void Login(Client c, string user)
+    {
+        c.Login(user);
+        c.Until(() => GlobalData.dictList.Count > 0, "the dicts");
+    }
+
     static Client Enter(string user = "alice")
     {
         Client c = Client.Boot();
-        c.Login(user);
+        Login(c, user);
         c.Click("adventureBtn");
         c.Until(() => UIManager.Instance.IsPanel("gameSelectStatus"), "the identity panel");
         c.Click("confirmBtn");
@@ -60,11 +67,16 @@ public class RoomTests
         c.Until(() => Text(c, "seat1/nickname") == "电脑1号" && Text(c, "seat2/nickname") == "电脑2号", "two AI players");
         Assert.Equal(4, G.Rooms[0].limit);
 
-        Test("\"owner\":\"bob\"");
+        // The client is told bob owns the room; the server, which would take alice's requests, is not.
+        JsonNode room = JsonNode.Parse(Client.Get("/test/state"))["data"]["rooms"][0];
+        room["owner"] = room["playerList"][1]["userVO"].DeepClone();
+        room["playerList"][0]["owner"] = false;
+        room["playerList"][1]["owner"] = true;
+        Client.Push("alice", "ROOM_OBJ", room.ToJsonString());
         c.Until(() => Text(c, "seat0/nickname") == "[房主]鲍勃" && Text(c, "seat4/nickname") == "爱丽丝", "bob the owner");
         c.Click("seat3/openSeatBtn");
         c.Type("aiDropdown", "0");
-        c.Wait(1);
+        c.Wait(10);
         Assert.Equal(4, G.Rooms[0].limit);
         Assert.Equal(4, G.Rooms[0].cur);
     }
@@ -75,7 +87,7 @@ public class RoomTests
         Client c = Client.Boot();
         string bob = Wsid("bob");
         Client.Post("/room/selectIdentity", "{\"wsid\":\"" + bob + "\",\"identity\":\"marisa\"}");
-        c.Login("alice");
+        Login(c, "alice");
         c.Click("adventureBtn");
         c.Until(() => UIManager.Instance.IsPanel("gameSelectStatus"), "the identity panel");
         c.Click("confirmBtn");
@@ -146,7 +158,7 @@ public class RoomTests
         c.Until(() => Text(c, "TipsItem/text") == "发送邀请成功", "the invitation sent");
 
         c = Client.Boot();
-        c.Login("bob");
+        Login(c, "bob");
         string alice = Wsid("alice");
         Client.Post("/room/selectIdentity", "{\"wsid\":\"" + alice + "\",\"identity\":\"reimu\"}");
         Call("/room/inviteUser", alice, ",\"toWsid\":\"" + GlobalData.USERVO.wsid + "\"");
@@ -168,7 +180,7 @@ public class RoomTests
         c.Click("roomChat/sendBtn");
         c.Until(() => count() == 1 && Text(c, "seat4/popTalk/text") == "你好", "my message");
         Assert.Equal("", c.Get<InputField>("roomChat/textInput").text);
-        c.Type("roomChat/textInput", "  ");
+        c.Get<InputField>("roomChat/textInput").text = "  ";
         c.Click("roomChat/sendBtn");
         c.Type("roomChat/dropdown", "2");
         c.Until(() => Text(c, "seat4/popTalk/text") == "合作愉快", "the quick phrase");

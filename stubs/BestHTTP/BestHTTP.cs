@@ -47,6 +47,7 @@ namespace BestHTTP
         // Sends in the background; the callback gets a null response when the server can't be reached.
         public HTTPRequest Send()
         {
+            int resets = Engine.Resets;
             Task.Run(async () =>
             {
                 try
@@ -70,7 +71,7 @@ namespace BestHTTP
                 {
                     Response = null;
                 }
-                Engine.Post(() => callback?.Invoke(this, Response));
+                Engine.Post(() => { if (resets == Engine.Resets) callback?.Invoke(this, Response); });
             });
             return this;
         }
@@ -90,6 +91,10 @@ namespace BestHTTP.WebSocket
         readonly ClientWebSocket socket = new ClientWebSocket();
         readonly SemaphoreSlim sending = new SemaphoreSlim(1, 1);
         bool closing;
+        readonly int resets = Engine.Resets;
+
+        // Callbacks of a socket opened before the engine's last Reset are dropped.
+        void Post(Action action) => Engine.Post(() => { if (resets == Engine.Resets) action(); });
 
         public OnWebSocketOpenDelegate OnOpen;
         public OnWebSocketMessageDelegate OnMessage;
@@ -117,11 +122,11 @@ namespace BestHTTP.WebSocket
                 {
                     if (socket.HttpStatusCode != 0)
                         InternalRequest.Response = new HTTPResponse { StatusCode = (int)socket.HttpStatusCode, Message = socket.HttpStatusCode.ToString() };
-                    Engine.Post(() => OnError?.Invoke(this, ex));
+                    Post(() => OnError?.Invoke(this, ex));
                     return;
                 }
                 InternalRequest.Response = new HTTPResponse { StatusCode = (int)socket.HttpStatusCode, Message = "Switching Protocols" };
-                Engine.Post(() => OnOpen?.Invoke(this));
+                Post(() => OnOpen?.Invoke(this));
                 await Receive();
             });
         }
@@ -146,17 +151,17 @@ namespace BestHTTP.WebSocket
                         string reason = socket.CloseStatusDescription;
                         if (socket.State == WebSocketState.CloseReceived)
                             await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
-                        Engine.Post(() => OnClosed?.Invoke(this, code, reason));
+                        Post(() => OnClosed?.Invoke(this, code, reason));
                         return;
                     }
                     string text = Encoding.UTF8.GetString(data.ToArray());
-                    Engine.Post(() => OnMessage?.Invoke(this, text));
+                    Post(() => OnMessage?.Invoke(this, text));
                 }
             }
             catch (Exception ex)
             {
                 if (!closing)
-                    Engine.Post(() => OnError?.Invoke(this, ex));
+                    Post(() => OnError?.Invoke(this, ex));
             }
         }
 

@@ -23,6 +23,8 @@ namespace UnityEngine
         public static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static event Action FrameUpdate;
         public static event Action OnReset;
+        // Counts Reset calls: the network stand-in drops callbacks of work begun before the last one.
+        public static int Resets { get; private set; }
 
         internal static readonly List<Transform> roots = new List<Transform>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
@@ -82,6 +84,7 @@ namespace UnityEngine
             EventSystem.systems.Clear();
             Resources.ClearCache();
             pressed = null; pointer = null; isDown = false;
+            Resets++;
             Raise(OnReset);
         }
 
