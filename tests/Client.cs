@@ -78,6 +78,8 @@ public class Client
             G.ByWsid.Clear();
             G.Rooms.Clear();
             G.Actions.Clear();
+            G.NextRoomNo = 1001;
+            G.NextAi = 1;
             G.VersionOverride = null;
             G.Load(G.DataDir);
         }
