@@ -101,8 +101,8 @@ public class Host
                 case "show": Console.Write(Show()); break;
                 case "wait": waitUntil = Time.time + float.Parse(words[1]); break;
                 case "key": Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); break;
-                case "click": Say(Engine.Click(Find(words[1])), "not clickable: " + words[1]); break;
-                case "hold": Hold(Find(words[1]), words.Length > 2 ? float.Parse(words[2]) : 1); break;
+                case "click": Say(Hold(Find(words[1]), 0), "not clickable: " + words[1]); break;
+                case "hold": Say(Hold(Find(words[1]), words.Length > 2 ? float.Parse(words[2]) : 1), "not clickable: " + words[1]); break;
                 case "type": Type(Find(words[1]), words.Length > 2 ? words[2] : ""); break;
                 case "drag": Drag(Find(words[1]), words[2]); break;
                 case "send": SendMessage(words[1], words[2]); break;
@@ -122,11 +122,14 @@ public class Host
         if (!ok) Console.WriteLine("! " + message);
     }
 
-    void Hold(GameObject target, float seconds)
+    // Presses now; the release (a click when it is still over the object) comes after the next frame
+    // that has passed the held time, as with a finger.
+    bool Hold(GameObject target, float seconds)
     {
-        Engine.PointerDown(target);
+        if (!Engine.PointerDown(target)) return false;
         waitUntil = Time.time + seconds;
         held = target;
+        return true;
     }
 
     /// <summary>The phone's UnitySendMessage: calls the method on the components of the object so named.</summary>
