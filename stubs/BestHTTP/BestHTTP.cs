@@ -35,7 +35,7 @@ namespace BestHTTP
         internal static void Post(int generation, Action action) => Engine.Post(() => { if (generation == Engine.Generation) action(); });
         void Post(Action action) => Post(generation, action);
 
-        public byte[] RawData { get; set; }
+        public byte[] RawData { internal get; set; }
         public HTTPResponse Response { get; internal set; }
 
         public HTTPRequest(Uri uri, HTTPMethods method, bool isKeepAlive, OnRequestFinishedDelegate callback)

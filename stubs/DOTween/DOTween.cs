@@ -315,8 +315,8 @@ namespace DG.Tweening
     /// <summary>DOTween Pro's animation component: plays or kills its own animation (a scale pulse).</summary>
     public class DOTweenAnimation : MonoBehaviour
     {
-        public float duration = 1;
-        public Vector3 endValue = new Vector3(1.1f, 1.1f, 1.1f);
+        [SerializeField] internal float duration = 1;
+        [SerializeField] internal Vector3 endValue = new Vector3(1.1f, 1.1f, 1.1f);
         Tween tween;
 
         public void DOPlay()

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
 
 [assembly: InternalsVisibleTo("DOTween")]
 [assembly: InternalsVisibleTo("BestHTTP")]
@@ -20,9 +19,9 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        public static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
-        public static event Action FrameUpdate;
-        public static event Action OnReset;
+        internal static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+        internal static event Action FrameUpdate;
+        internal static event Action OnReset;
         // Counts the resets: a reset is a new start, which no request of the one before answers.
         internal static int Generation { get; private set; }
 
@@ -89,21 +88,20 @@ namespace UnityEngine
         }
 
         // ---- input of the next frame (call between Steps, on the main thread) ----
-        public static void PressKey(KeyCode key) => Input.keys.Add(key);
-        public static void MouseDown(int button = 0) => Input.mouse[button] = true;
-        public static void SetTouches(params Touch[] touches) => Input.touches = touches ?? Array.Empty<Touch>();
-        public static void SetGravity(Vector3 gravity) => Input.gyro.gravity = gravity;
+        internal static void PressKey(KeyCode key) => Input.keys.Add(key);
+        internal static void SetTouches(params Touch[] touches) => Input.touches = touches ?? Array.Empty<Touch>();
+        internal static void SetGravity(Vector3 gravity) => Input.gyro.gravity = gravity;
 
         // ---- pointer: Unity's event routing on one object, at its screen position ----
         static GameObject pressed;
         static PointerEventData pointer;
         static bool isDown;
 
-        public static Vector2 ScreenPosition(GameObject go) =>
+        internal static Vector2 ScreenPosition(GameObject go) =>
             (Vector2)go.transform.position + new Vector2(Screen.width / 2f, Screen.height / 2f);
 
         // An object takes the pointer when it is active and no CanvasGroup above it blocks it.
-        public static bool CanPoint(GameObject go)
+        internal static bool CanPoint(GameObject go)
         {
             if (go is null || !go.Alive || go.isPrefab || !go.activeInHierarchy) return false;
             for (var t = go.transform; t is not null; t = t.parentT)
@@ -112,9 +110,9 @@ namespace UnityEngine
             return true;
         }
 
-        public static bool Click(GameObject go) => PointerDown(go) && PointerUp(go);
+        internal static bool Click(GameObject go) => PointerDown(go) && PointerUp(go);
 
-        public static bool PointerDown(GameObject go)
+        internal static bool PointerDown(GameObject go)
         {
             if (!CanPoint(go)) return false;
             pointer = new PointerEventData(EventSystem.current) { position = ScreenPosition(go) };
@@ -129,7 +127,7 @@ namespace UnityEngine
         }
 
         // Releases the pointer over go: up to the pressed object, then a click when go's click handler is that object.
-        public static bool PointerUp(GameObject go)
+        internal static bool PointerUp(GameObject go)
         {
             if (!isDown) return false;
             var (target, ev) = Release(go);
@@ -140,7 +138,7 @@ namespace UnityEngine
         }
 
         // Press, begin drag, several drag moves from the object's screen position to screenTo, release, end drag.
-        public static bool Drag(GameObject go, Vector2 screenTo, int steps = 5)
+        internal static bool Drag(GameObject go, Vector2 screenTo, int steps = 5)
         {
             if (!PointerDown(go)) return false;
             var ev = pointer;
@@ -156,16 +154,6 @@ namespace UnityEngine
             var (target, _) = Release(go);
             Send<IPointerUpHandler>(target, h => h.OnPointerUp(ev));
             Send<IEndDragHandler>(dragGo, h => h.OnEndDrag(ev));
-            return true;
-        }
-
-        // Types into a field as a player does: selects it, sets the text (onValueChanged), then ends the edit (onEndEdit).
-        public static bool TypeInto(InputField field, string text)
-        {
-            if (field is null || !CanPoint(field.gameObject) || !field.interactable) return false;
-            EventSystem.current?.SetSelectedGameObject(field.gameObject);
-            field.text = text;
-            field.onEndEdit.Invoke(field.text);
             return true;
         }
 

@@ -12,19 +12,19 @@ namespace UnityEngine.EventSystems
 
         // The most recently enabled EventSystem of the scene.
         public static EventSystem current => systems.Count > 0 ? systems[^1] : null;
-        public GameObject currentSelectedGameObject => selected;
+        internal GameObject currentSelectedGameObject => selected;
         public void SetSelectedGameObject(GameObject selected) => this.selected = selected;
 
         void OnEnable() { systems.RemoveRef(this); systems.Add(this); }
         void OnDisable() => systems.RemoveRef(this);
     }
 
-    public class StandaloneInputModule : UIBehaviour { }
+    internal class StandaloneInputModule : UIBehaviour { }
 
     public class PointerEventData
     {
-        public PointerEventData(EventSystem eventSystem) { }
-        public Vector2 position { get; set; }
+        internal PointerEventData(EventSystem eventSystem) { }
+        public Vector2 position { get; internal set; }
     }
 
     public interface IEventSystemHandler { }

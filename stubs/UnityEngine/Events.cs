@@ -34,7 +34,7 @@ namespace UnityEngine.Events
 
         internal void Add(Delegate d) { if (d is not null) runtime.Add(d); }
 
-        protected void Run(Action<Delegate> callRuntime)
+        internal void Run(Action<Delegate> callRuntime)
         {
             if (silent) return;
             foreach (var p in persistent.ToArray()) Engine.Safe(p.Invoke);
@@ -54,14 +54,12 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => runtime.Remove(call);
         public void Invoke() => Run(d => ((UnityAction)d)());
     }
 
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => runtime.Remove(call);
-        public void Invoke(T0 arg0) => Run(d => ((UnityAction<T0>)d)(arg0));
+        internal void Invoke(T0 arg0) => Run(d => ((UnityAction<T0>)d)(arg0));
     }
 }

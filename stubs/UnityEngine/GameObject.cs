@@ -22,7 +22,7 @@ namespace UnityEngine
 
         public GameObject gameObject => this;
         public Transform transform => (Transform)components[0];
-        public bool activeSelf => activeSelfField;
+        internal bool activeSelf => activeSelfField;
         public bool activeInHierarchy => activeSelfField && (transform.parentT is null || transform.parentT.go.activeInHierarchy);
 
         public void SetActive(bool value)

@@ -9,7 +9,7 @@ namespace UnityEngine
     {
         static readonly object gate = new object();
         public static void Log(object message) => Write("", message);
-        public static void LogWarning(object message) => Write("[Warning] ", message);
+        internal static void LogWarning(object message) => Write("[Warning] ", message);
         public static void LogError(object message) => Write("[Error] ", message);
         static void Write(string prefix, object message)
         {
@@ -20,14 +20,14 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float deltaTime { get; internal set; }
+        internal static float deltaTime { get; set; }
     }
 
     public static class Screen
     {
         public static int width { get; internal set; } = 1920;
         public static int height { get; internal set; } = 1080;
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static int sleepTimeout { internal get; set; } = SleepTimeout.SystemSetting;
     }
 
     public static class SleepTimeout
@@ -57,7 +57,7 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
+    internal sealed class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HeaderAttribute : Attribute
@@ -87,8 +87,8 @@ namespace UnityEngine
         internal bool loop; // layout key loop=true
         float start, pausedAt = -1;
         bool playing;
-        public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1;
+        public AudioClip clip { internal get; set; }
+        public float volume { internal get; set; } = 1;
         public bool isPlaying => playing && clip is not null && (loop || Time.time - start < clip.length);
 
         public void Play()
@@ -113,16 +113,16 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60;
+        public float fieldOfView { internal get; set; } = 60;
     }
 
     public class Canvas : Behaviour { }
 
     public class CanvasGroup : Behaviour
     {
-        public float alpha { get; set; } = 1;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
+        public float alpha { internal get; set; } = 1;
+        public bool interactable { internal get; set; } = true;
+        public bool blocksRaycasts { internal get; set; } = true;
     }
 }
 
@@ -132,8 +132,8 @@ namespace UnityEngine.Video
 
     public class VideoPlayer : Behaviour
     {
-        public VideoClip clip { get; set; }
-        public bool isPlaying { get; private set; }
+        public VideoClip clip { internal get; set; }
+        internal bool isPlaying { get; private set; }
         public void Play() => isPlaying = clip is not null;
         public void Stop() => isPlaying = false;
     }

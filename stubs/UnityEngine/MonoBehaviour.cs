@@ -7,7 +7,7 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         internal bool enabledField = true;
-        public bool enabled
+        internal bool enabled
         {
             get => enabledField;
             set

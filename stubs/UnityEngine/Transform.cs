@@ -9,7 +9,7 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get; set; }
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        public Quaternion localRotation { internal get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
         // World position is the sum of the ancestors' local positions (the canvas is at scale 1, unrotated).

@@ -21,7 +21,7 @@ namespace UnityEngine.UI
         Sprite m_Sprite;
         float m_FillAmount = 1;
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp(value, 0, 1); }
+        public float fillAmount { internal get => m_FillAmount; set => m_FillAmount = Mathf.Clamp(value, 0, 1); }
     }
 
     public class Text : Graphic
@@ -34,7 +34,7 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         bool m_Interactable = true;
-        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        internal bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
         void IPointerDownHandler.OnPointerDown(PointerEventData eventData) { }
         void IPointerUpHandler.OnPointerUp(PointerEventData eventData) { }
@@ -55,14 +55,14 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         public class SubmitEvent : UnityEvent<string> { }
-        public class OnChangeEvent : UnityEvent<string> { }
+        internal class OnChangeEvent : UnityEvent<string> { }
         string m_Text = "";
         internal Text textComponent; // layout key: the child Text that shows the value
         SubmitEvent m_OnEndEdit = new SubmitEvent();
         OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
         public SubmitEvent onEndEdit => m_OnEndEdit;
-        public OnChangeEvent onValueChanged => m_OnValueChanged;
+        internal OnChangeEvent onValueChanged => m_OnValueChanged;
 
         // Setting a different text raises onValueChanged.
         public string text
@@ -81,18 +81,18 @@ namespace UnityEngine.UI
 
     public class Dropdown : Selectable
     {
-        public class DropdownEvent : UnityEvent<int> { }
+        internal class DropdownEvent : UnityEvent<int> { }
         internal List<string> options = new List<string>(); // layout key options=["a","b"]
         internal Text captionText;                          // layout key captionText=@path
         int m_Value;
         DropdownEvent m_OnValueChanged = new DropdownEvent();
-        public DropdownEvent onValueChanged => m_OnValueChanged;
+        internal DropdownEvent onValueChanged => m_OnValueChanged;
 
         // Choosing another option updates the caption, then raises onValueChanged.
         public int value
         {
             get => m_Value;
-            set
+            internal set
             {
                 if (value == m_Value || options.Count == 0) return;
                 m_Value = Mathf.Clamp(value, 0, options.Count - 1);
@@ -105,7 +105,7 @@ namespace UnityEngine.UI
     public class Scrollbar : Selectable
     {
         float m_Value;
-        public float value { get => m_Value; set => m_Value = Mathf.Clamp(value, 0, 1); }
+        public float value { internal get => m_Value; set => m_Value = Mathf.Clamp(value, 0, 1); }
     }
 
     public class ScrollRect : UIBehaviour
@@ -114,6 +114,6 @@ namespace UnityEngine.UI
         internal Scrollbar verticalScrollbar;
     }
 
-    public class CanvasScaler : UIBehaviour { }
-    public class GraphicRaycaster : UIBehaviour { }
+    internal class CanvasScaler : UIBehaviour { }
+    internal class GraphicRaycaster : UIBehaviour { }
 }
