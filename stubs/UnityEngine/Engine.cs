@@ -13,7 +13,6 @@ using UnityEngine.EventSystems;
 [assembly: InternalsVisibleTo("BestHTTP")]
 [assembly: InternalsVisibleTo("Host")]
 [assembly: InternalsVisibleTo("Game.Tests")]
-[assembly: InternalsVisibleTo("Game")]
 
 namespace UnityEngine
 {
