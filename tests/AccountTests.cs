@@ -102,21 +102,21 @@ public class AccountTests
     {
         Client client = Client.Boot();
         client.Login("alice");
-        Online(client);
-        Client.Post("/test/close?email=alice", "");
-        client.Until(() => client.Shows("网络断开，请重新连接！"), "the closed notice");
-        client.Click("yes");
-        Assert.True(UIManager.Instance.IsPanel("start"));
-        Assert.Null(GlobalData.USERVO);
-
-        // The saved account's enter button logs in again; a dropped connection is a failure.
-        client.Until(() => client.Shows("enterGame"), "the enter button");
-        client.Click("enterGame");
-        Online(client);
-        Client.Post("/test/close?email=alice&abort=1", "");
-        client.Until(() => client.Shows("网络连接失败，请重新连接！"), "the failure notice");
-        client.Click("yes");
-        Assert.True(UIManager.Instance.IsPanel("start"));
-        Assert.Null(GlobalData.USERVO);
+        // A closed socket (OnClosed), then, logged in again by the saved account's enter button, a
+        // dropped one (OnError).
+        foreach ((string close, string notice) in new[] { ("", "网络断开，请重新连接！"), ("&abort=1", "网络连接失败，请重新连接！") })
+        {
+            if (close != "")
+            {
+                client.Until(() => client.Shows("enterGame"), "the enter button");
+                client.Click("enterGame");
+            }
+            Online(client);
+            Client.Post("/test/close?email=alice" + close, "");
+            client.Until(() => client.Shows(notice), notice);
+            client.Click("yes");
+            Assert.True(UIManager.Instance.IsPanel("start"));
+            Assert.Null(GlobalData.USERVO);
+        }
     }
 }
