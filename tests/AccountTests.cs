@@ -28,7 +28,7 @@ public class AccountTests
             GlobalData.ISTEST = true;
             client.Until(() => client.Shows("updateText"), "the update dialog");
             client.Click("updateBtn");
-            client.Until(() => TestPanel.Instance.info.text.Contains("安装失败：The package at"), "the phone's answer in TestPanel");
+            client.Until(() => TestPanel.Instance.info.text.Contains("安装完毕"), "the phone's answer in TestPanel");
             string apk = Assert.Single(Directory.GetFiles(Application.persistentDataPath, "*.apk"));
             Assert.Equal(2048, new FileInfo(apk).Length);
             Assert.Contains("本地目录：" + apk, TestPanel.Instance.info.text);

@@ -17,12 +17,19 @@ namespace UnityEngine
             return default;
         }
 
-        // No Java code runs here: a call answers nothing (default), and installing a package cannot happen.
+        // No Java code runs here: a call answers nothing (default). InstallApk hands a readable package to the
+        // installer and answers no error (blank), as a phone does; a missing or empty file is an error naming the path.
         public ReturnType Call<ReturnType>(string methodName, params object[] args)
         {
             Debug.Log($"[Android] {className}.{methodName}({string.Join(", ", args.Select(a => a?.ToString() ?? "null"))})");
             if (methodName == "InstallApk" && typeof(ReturnType) == typeof(string))
-                return (ReturnType)(object)$"The package at {args.FirstOrDefault()} was not installed: there is no phone here to install it on.";
+            {
+                string path = args.FirstOrDefault()?.ToString();
+                if (path == null || !System.IO.File.Exists(path) || new System.IO.FileInfo(path).Length == 0)
+                    return (ReturnType)(object)$"The package at {path} is missing or empty.";
+                Debug.Log($"[Android] the package at {path} is handed to the installer");
+                return (ReturnType)(object)"";
+            }
             return default;
         }
     }
