@@ -25,7 +25,7 @@ public class GameBoardTests
         c.Click("confirmBtn");
         c.Until(() => UIManager.Instance.IsPanel("gamePlay"), "the room");
         c.Type("aiDropdown", "4");
-        c.Until(() => c.Shows("btnStartGame"), "the start button");
+        c.Until(() => c.Shows("btnStartGame") && GlobalData.ROOMOBJ.cur == 5, "the start button");
         c.Click("btnStartGame");
         c.Until(() => Hand.childCount == 4, "the dealt hand");
     }

@@ -31,7 +31,7 @@ public class GameStatusTests : IDisposable
         client.Until(() => client.Shows("aiDropdown"), "the room");
         client.Wait(2); // a seat's life 0 fades the icon out over 2 s, then hides it even if life came meanwhile
         client.Type("aiDropdown", "4");
-        client.Until(() => client.Shows("btnStartGame"), "the start button");
+        client.Until(() => client.Shows("btnStartGame") && GlobalData.ROOMOBJ.cur == 5, "the start button");
         client.Click("btnStartGame");
         client.Until(() => client.Find("handView").transform.childCount == 4, "the hand");
         Room("\"curPlayer\":\"alice\",\"cardList2\":[{\"code\":\"CG\"},{\"code\":\"YL\"}],\"playerList\":[{\"email\":\"alice\",\"cardList\":" + Hand + "}]");

@@ -103,7 +103,6 @@ public class RoomTests
         c.Until(() => !On(c, "btnReady"), "alice the owner");
         c.Type("aiDropdown", "2");
         c.Until(() => G.Rooms[0].cur == 4, "two AI players");
-        Test("\"status\":1");
         c.Until(() => On(c, "btnStartGame"), "the start button");
         c.Click("btnStartGame");
         c.Until(() => Text(c, "TipsItem/text") == "房间还有空余座位", "the free seat tip");

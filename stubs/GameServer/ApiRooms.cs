@@ -33,13 +33,13 @@ public static partial class Api
         if (!G.Identities.Any(d => d.code == code)) throw new Oops("没有这个身份：" + code);
     }
 
-    /// <summary>Seat count, owner flags and, outside a game, status 1 once full and all ready.</summary>
+    /// <summary>Seat count, owner flags and, outside a game, status 1 once every non-owner present is ready, full or not.</summary>
     static void Recalc(RoomObj r)
     {
         r.cur = r.playerList.Count;
         foreach (var p in r.playerList) p.owner = p.userVO.email == r.owner?.email;
         if (r.status != 2)
-            r.status = r.cur == r.limit && r.playerList.All(p => p.owner || p.status == 1) ? 1 : 0;
+            r.status = r.playerList.All(p => p.owner || p.status == 1) ? 1 : 0;
     }
 
     /// <summary>Takes a player out; the owner's role passes to the next human; a room with no human goes.</summary>
