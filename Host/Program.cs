@@ -69,7 +69,9 @@ public static class HostProgram
 public class Host
 {
     float waitUntil;
-    public bool Busy => Time.time < waitUntil;
+    // A gesture's input, one step set before each coming frame.
+    readonly Queue<Action> gesture = new Queue<Action>();
+    public bool Busy => Time.time < waitUntil || gesture.Count > 0;
 
     public void Boot()
     {
@@ -78,6 +80,7 @@ public class Host
 
     public void Frame(float dt)
     {
+        if (gesture.Count > 0) gesture.Dequeue()();
         Engine.Step(dt);
         if (held != null && !Busy)
         {
@@ -105,9 +108,10 @@ public class Host
                 case "hold": Say(Hold(Find(words[1]), words.Length > 2 ? float.Parse(words[2]) : 1), "not clickable: " + words[1]); break;
                 case "type": Type(Find(words[1]), words.Length > 2 ? words[2] : ""); break;
                 case "drag": Drag(Find(words[1]), words[2]); break;
+                case "pinch": Pinch(Find(words[1]), float.Parse(words[2])); break;
                 case "send": SendMessage(words[1], words[2]); break;
                 case "gyro": Engine.SetGravity(Vector(words[1])); break;
-                default: Console.WriteLine("commands: show | click P | hold P [s] | type P TEXT | drag P X,Y|P2 | key K | wait S | send OBJ METHOD ARG | gyro X,Y,Z | quit"); break;
+                default: Console.WriteLine("commands: show | click P | hold P [s] | type P TEXT | drag P X,Y|P2 | pinch P D | key K | wait S | send OBJ METHOD ARG | gyro X,Y,Z | quit"); break;
             }
         }
         catch (Exception e)
@@ -156,10 +160,24 @@ public class Host
         field.onEndEdit.Invoke(text);
     }
 
+    // The finger rests on the object for a frame before it moves, as on a phone.
     void Drag(GameObject target, string to)
     {
         Vector3 world = to.Contains(',') ? Vector(to) : Find(to).transform.position;
-        Engine.Drag(target, new Vector2(world.x + Screen.width / 2, world.y + Screen.height / 2));
+        gesture.Enqueue(() => Engine.SetTouches(new Touch { position = Engine.ScreenPosition(target), phase = TouchPhase.Began }));
+        gesture.Enqueue(() => Engine.Drag(target, new Vector2(world.x + Screen.width / 2, world.y + Screen.height / 2)));
+    }
+
+    // Two fingers on the object, 200 apart, move `apart` further apart (negative: together) over five frames.
+    void Pinch(GameObject target, float apart)
+    {
+        Vector2 at = Engine.ScreenPosition(target);
+        for (int i = 0; i <= 5; i++)
+        {
+            Vector2 half = new Vector2(100 + apart * i / 10, 0);
+            TouchPhase phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved;
+            gesture.Enqueue(() => Engine.SetTouches(new Touch { position = at - half, phase = phase }, new Touch { position = at + half, phase = phase }));
+        }
     }
 
     static Vector3 Vector(string text)
