@@ -70,8 +70,6 @@ public class GamePlayService {
     /// </summary>
     /// <param name="add"></param>
     public void addRoomLimit(int add) {
-        // busy is tested here but never set, so owner setLimit calls can overlap; the completion
-        // still clears busy for any other request in flight.
         if ( busy ) {
             return;
         }
@@ -82,6 +80,7 @@ public class GamePlayService {
         if ( !GlobalData.ROOMOBJ.owner.wsid.Equals(GlobalData.USERVO.wsid ) ) {
             return;
         }
+        busy = true;
         HttpService.post("/room/setLimit",MapUtil.create().add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("add",add),(res) => { },(error) => {
                 TipsItem.Instance.show(error);
@@ -104,6 +103,7 @@ public class GamePlayService {
         if ( !GlobalData.ROOMOBJ.owner.wsid.Equals( GlobalData.USERVO.wsid ) ) {
             return;
         }
+        busy = true;
         HttpService.post("/room/setAiNum", MapUtil.create().add("wsid", GlobalData.USERVO.wsid)
           .add("roomNo", GlobalData.ROOMOBJ.no).add("aiNum", index ), (res) => { }, (error) => {
               TipsItem.Instance.show(error );
@@ -182,6 +182,7 @@ public class GamePlayService {
         }
         // The index is sent as a string here, while drawCard sends the int directly.
         string strIndex = "" + index;
+        busy = true;
         HttpService.post("/card/playCard",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("index", strIndex).add("toPlayer",toPlayer),(res) => {
@@ -202,6 +203,7 @@ public class GamePlayService {
             return;
         }
         string strIndex = "" + index;
+        busy = true;
         HttpService.post("/card/judge",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("index", strIndex ),(res) => {
@@ -219,6 +221,7 @@ public class GamePlayService {
             return;
         }
         string strIndex = "" + index;
+        busy = true;
         HttpService.post("/card/removeCard",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("index", strIndex ),(res) => {
@@ -248,6 +251,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/noJudge",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no),(res) => { },(error) => {
@@ -261,6 +265,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/yzCard",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("type", type ).add("code", code ),(res) => {
@@ -276,6 +281,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/jzCard",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("index", index ),(res) => {
@@ -291,6 +297,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/qt231",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("index", indexStr ),(res) => {
@@ -306,6 +313,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/qt233",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("selectPlayer",  wsid),(res) => {
@@ -321,6 +329,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/qt234",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("selectIndex", index ),(res) => {
@@ -336,6 +345,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/skill",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no),(res) => { },(error) => {
@@ -352,6 +362,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/multiCard",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("indexList", StrUtil.joinInt(",", indexList)).add("type",type ),(res) => {
@@ -367,6 +378,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/recycle",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("index", index ),(res) => {
@@ -382,6 +394,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/xy222",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("selectPlayer", wsid ),(res) => { },(error) => {
@@ -394,6 +407,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/xy224",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("code", code ),(res) => { },(error) => {
@@ -407,6 +421,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/fy251",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("indexList", indexStr ),(res) => { },(error) => {
@@ -420,6 +435,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/yl261",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("index", index ),(res) => { },(error) => {
@@ -432,6 +448,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/yl262",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("newIndex", newIndex ),(res) => { },(error) => {
@@ -450,6 +467,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/jy271",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("indexList", index ),(res) => { },(error) => {
@@ -464,6 +482,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/yj226",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("indexList", index ),(res) => { },(error) => {
@@ -477,6 +496,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/yj227",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("selectP", selectP ),(res) => { },(error) => {
@@ -491,6 +511,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/zb228",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("indexList", index ),(res) => { },(error) => {
@@ -505,6 +526,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/hh273",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("indexList", index ),(res) => { },(error) => {
@@ -522,6 +544,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/qy281",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("draw", draw ),(res) => { },(error) => {
@@ -535,6 +558,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/lifeMinus",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no),(res) => { },(error) => {
@@ -548,6 +572,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/my253",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("selectP", selectP ),(res) => { },(error) => {
@@ -561,6 +586,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/card/fqDt",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no),(res) => { },(error) => {
@@ -574,6 +600,7 @@ public class GamePlayService {
         if ( busy ) {
             return;
         }
+        busy = true;
         HttpService.post("/room/inviteUser",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
             .add("roomNo",GlobalData.ROOMOBJ.no).add("toWsid",  toWsid ),(res) => {

@@ -8,18 +8,12 @@ public class MainService
 
     public void getRoomList(HttpService.Success callback)
     {
-        HttpService.get("/room/getRoomList", null, callback, error => { ConfirmPanel.show("获取房间列表出错：" + error, null, null); }, () =>
-        {
-            busy = false;
-        });
+        HttpService.get("/room/getRoomList", null, callback, error => { ConfirmPanel.show("获取房间列表出错：" + error, null, null); });
     }
     
     public void getRoomByNo(string no, HttpService.Success callback)
     {
-        HttpService.get("/room/getRoomByNo", MapUtil.create().add("no", no), callback, error => { ConfirmPanel.show("获取房间出错：" + error, null, null); }, () =>
-        {
-            busy = false;
-        });
+        HttpService.get("/room/getRoomByNo", MapUtil.create().add("no", no), callback, error => { ConfirmPanel.show("获取房间出错：" + error, null, null); });
     }
 
     public void getNotice(HttpService.Success callback)
@@ -27,9 +21,6 @@ public class MainService
         HttpService.get("/dict/getDictList", MapUtil.create().add("type", "notice"), callback, error =>
         {
             Debug.LogError("获取公告出错");
-        }, () =>
-        {
-            busy = false;
         });
     }
 
@@ -38,9 +29,6 @@ public class MainService
         HttpService.get("/user/getUserIdleCount", null, callback, error =>
         {
             Debug.LogError("获取用户漫游个数出错");
-        }, () =>
-        {
-            busy = false;
         });
     }
 
@@ -210,9 +198,6 @@ public class MainService
             error =>
             {
                 TipsItem.Instance.show(error);
-            }, () =>
-            {
-                busy = false;
             });
     }
 }

@@ -109,8 +109,11 @@ public class GameStatusTests : IDisposable
         client.Click("CGC_Group1");
         Sent(client, "\"draw\":\"yes\"}");
         Status(client, 299);
+        Engine.Click(client.Find("seat4/life")); // a second tap before the answer sends nothing
         client.Click("seat4/life");
         Sent(client, "/card/lifeMinus");
+        client.Wait(0.3f);
+        Assert.Equal(2, Actions().Split("/card/lifeMinus").Length);
 
         Status(client, 235);
         Assert.True(client.Find("GamePlayPanel/mask").activeSelf);
