@@ -21,7 +21,7 @@ public class HttpService
                 {
                     foreach (var enu in mp.Keys)
                     {
-                        _temp += enu + "=" + mp[enu].ToString() + "&";
+                        _temp += enu + "=" + Uri.EscapeDataString(mp[enu].ToString()) + "&";
                     }
                 }
             }
@@ -88,7 +88,20 @@ public class HttpService
         }
         UnityEngine.Debug.Log("返回状态码: " + response.StatusCode);
         UnityEngine.Debug.Log("返回结果: " + response.DataAsText);
-        ResultVO resultVO = JsonConvert.DeserializeObject<ResultVO>(response.DataAsText);
+        ResultVO resultVO = null;
+        try
+        {
+            resultVO = JsonConvert.DeserializeObject<ResultVO>(response.DataAsText);
+        }
+        catch (JsonException) { }
+        if (resultVO == null)
+        {
+            if (error != null)
+            {
+                error("服务器返回出错：" + response.StatusCode + " " + response.Message);
+            }
+            return;
+        }
         if (success != null && resultVO.success)
         {
             success(resultVO.data);

@@ -46,6 +46,8 @@ public class ServerTests
         Assert.Equal(new[] { "final", "success" }, calls);
         Call((s, e, f) => HttpService.post("/user/login", MapUtil.create().add("email", "nobody").add("password", "x"), s, e, f));
         Assert.Equal(new[] { "final", "error 用户名或密码错误" }, calls);
+        Call((s, e, f) => HttpService.get("/download/game.apk", null, s, e, f)); // not JSON
+        Assert.Equal(new[] { "final", "error 服务器返回出错：200 OK" }, calls);
 
         string url = GlobalData.URL;
         GlobalData.URL = "http://127.0.0.1:9/gtl";
