@@ -91,8 +91,9 @@ public class WebSocketService
     private void OnOpen(WebSocket ws)
     {
         Debug.Log("Websocket连接成功");
-        // Each open starts a background thread that sends a heartbeat every 60000 ms (one minute).
-        // The loop ends only when a send throws; it then calls Init once and stops.
+        // Each open starts a background thread that sends a heartbeat every 60000 ms (one minute) on
+        // this connection. The loop ends once the connection is closed or replaced, or when a send
+        // throws; it then calls Init once and stops.
         Thread thread = new Thread(delegate ()
         {
             //循环发心跳
@@ -101,7 +102,8 @@ public class WebSocketService
                 try
                 {
                     Thread.Sleep(60000);
-                    webSocket.Send("HEART_BEAT");
+                    if (ws != webSocket) break;
+                    ws.Send("HEART_BEAT");
                 }
                 catch (Exception)
                 {

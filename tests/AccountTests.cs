@@ -118,5 +118,16 @@ public class AccountTests
             Assert.True(UIManager.Instance.IsPanel("start"));
             Assert.Null(GlobalData.USERVO);
         }
+
+        // The heartbeat goes out once a minute on the open socket alone, not from the closed ones.
+        client.Until(() => client.Shows("enterGame"), "the enter button");
+        client.Click("enterGame");
+        Online(client);
+        DateTime opened = DateTime.Now;
+        client.Until(() => Heartbeats() > 0, "a heartbeat", 75);
+        while (DateTime.Now < opened.AddSeconds(63)) Thread.Sleep(100);
+        Assert.Equal(1, Heartbeats());
     }
+
+    static int Heartbeats() { lock (G.Lock) return G.Accounts.First(a => a.vo.email == "alice").heartbeats; }
 }
