@@ -52,6 +52,8 @@ public class CardTurnItem : MonoBehaviour {
 
     void startAnim() {
         mySequence.Kill();
+        mySequence = DOTween.Sequence();
+        GetComponent<Button>().interactable = true;
         Vector3 normal = (startPos - cameraPos).normalized;
         float angle = Mathf.Acos(Vector3.Dot(normal, Vector3.forward)) * 180 / Mathf.PI;
         // Overrides the computed angle, so the flip always uses 2 degrees.
@@ -90,6 +92,9 @@ public class CardTurnItem : MonoBehaviour {
 
     public void drawCard() {
         mySequence.Kill();
+        mySequence = DOTween.Sequence();
+        // The card can't be clicked again while it fades, so DrawCard runs once for it.
+        GetComponent<Button>().interactable = false;
         // The material is removed during the fade and restored once the object is hidden.
         curImage.material = null;
     

@@ -76,12 +76,27 @@ public class GameBoardTests
         Start();
         string top = G.Rooms[0].cardList1[0].code;
         c.Click("CGC_Group1");
+        c.Until(() => c.Shows("cardTurnItem <BACK>"), "the drawn card");
+        c.Wait(0.7f);
+        Assert.True(c.Shows("cardTurnItem <BACK>")); // it flips once it has moved
         c.Until(() => c.Shows("cardTurnItem <" + top + ">"), "the flipped card");
         c.Wait(3.5f);
         c.Until(() => Hand.childCount == 5, "the drawn card in the hand");
         Assert.Equal(top, ClientHand()[4]);
         Assert.Equal(ServerHand(), ClientHand());
         c.Until(() => !c.Shows("cardTurnItem"), "the flipped card gone");
+
+        // a click closes it at once; another click while it fades draws nothing more
+        string next = G.Rooms[0].cardList1[0].code;
+        c.Click("CGC_Group1");
+        c.Until(() => c.Shows("cardTurnItem <" + next + ">"), "the second card flipped");
+        Engine.Click(c.Find("cardTurnItem"));
+        Thread.Sleep(500);
+        c.Frames(1);
+        Engine.Click(c.Find("cardTurnItem"));
+        c.Until(() => Hand.childCount == 6, "the second card in the hand");
+        c.Wait(1);
+        Assert.Equal(6, ServerHand().Count);
     }
 
     [Fact]

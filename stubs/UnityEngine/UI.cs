@@ -34,7 +34,7 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         bool m_Interactable = true;
-        internal bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
         void IPointerDownHandler.OnPointerDown(PointerEventData eventData) { }
         void IPointerUpHandler.OnPointerUp(PointerEventData eventData) { }
