@@ -199,9 +199,9 @@ public class CardItemView : MonoBehaviour, IDragHandler, IBeginDragHandler, IEnd
         }
 
         Debug.Log($"eventData.postion: {eventData.position}");
-        // 1920 / Screen.height is integer division. For example, 1080 gives 1 and 800 gives 2, so
-        // the drag scale moves in whole steps rather than matching the screen exactly.
-        Vector2 newPos = (eventData.position - startMousePos) * (1920 / Screen.height) + startCardPos;
+        // Screen pixels to canvas units: the canvas is 1080 units high, so 1080 pixels give 1 and
+        // 2160 give 0.5.
+        Vector2 newPos = (eventData.position - startMousePos) * (1080f / Screen.height) + startCardPos;
         transform.GetComponent<RectTransform>().anchoredPosition = newPos;
 
         // Drawing the card last keeps it above its siblings while dragging. Sibling order is

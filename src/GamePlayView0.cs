@@ -400,7 +400,7 @@ public class PutTxPanelView : MonoBehaviour {
             // for the local removal.
             int index = Int32.Parse(res.ToString());
             //从id列表中移除
-            HandCardModel.Instance.RemoveHandCard(index);
+            HandCardModel.Instance.removeCardVO(index);
         });
     }
 

@@ -79,7 +79,7 @@ private void EventCardOnSelect(string type, List<int> indexList) {
             // JZ removes the card locally once the request completes. The other branches leave the
             // hand to server edit messages.
             gamePlayService.jzCard(indexList[0],() => {
-                model.RemoveHandCard(indexList[0]);
+                model.removeCardVO(indexList[0]);
             });
         }else if ("QJ".Equals(type)) {
             gamePlayService.qt234(indexList[0],() => {

@@ -505,10 +505,17 @@ public class HandCardView : MonoBehaviour
     /// <param name="sprite"></param>
     internal void showBigPicture(Sprite sprite)
     {
+        // A pending hide of the last preview is dropped, so it can't fade out or switch off this one.
+        if (hideCoroutine != null)
+        {
+            StopCoroutine(hideCoroutine);
+        }
+        hoverImage.DOKill();
         hoverImage.gameObject.SetActive(true);
         hoverImage.sprite = sprite;
         hoverImage.DOFade(1, 0.2f);//过渡
     }
+    private Coroutine hideCoroutine;
     /// <summary>
     /// 隐藏大图片
     /// </summary>
@@ -519,7 +526,7 @@ public class HandCardView : MonoBehaviour
         // starting a coroutine on an inactive object.
         if (hoverImage.gameObject.activeInHierarchy)
         {
-            StartCoroutine(GameObjectUtil.doWait(() =>
+            hideCoroutine = StartCoroutine(GameObjectUtil.doWait(() =>
             {
                 hoverImage.gameObject.SetActive(false);
             }, 0.8f));

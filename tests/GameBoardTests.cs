@@ -68,6 +68,14 @@ public class GameBoardTests
         c.Until(() => c.Shows("timerText \"30\""), "the countdown");
         c.Wait(2.1f);
         Assert.Equal("28", c.Get<Text>("seat4/timer/timerText").text);
+
+        // a card pressed right after another keeps its preview up
+        Engine.Click(Card(0));
+        c.Wait(0.3f);
+        Engine.PointerDown(Card(1));
+        c.Wait(1);
+        Assert.True(c.Shows("hoverImage") && c.Get<Image>("hoverImage").color.a == 1);
+        Engine.PointerUp(Card(1));
     }
 
     [Fact]
@@ -110,7 +118,14 @@ public class GameBoardTests
 
         int k = ClientHand().FindIndex(x => x != "CP"); // CP is refused in 201 (below)
         string first = ClientHand()[k];
-        Drag(Card(k), 45, -40);
+        try
+        {
+            Screen.width = 3840; // a pixel is half a canvas unit
+            Screen.height = 2160;
+            Vector2 at = Card(k).transform.position;
+            Drag(Card(k), 90 - at.x, -80 - at.y);
+        }
+        finally { Screen.width = 1920; Screen.height = 1080; }
         c.Until(() => Hand.childCount == 3 && c.Get<Image>("group2").sprite.name == first, "the card on pile 2");
 
         Status(241);

@@ -122,6 +122,12 @@ public class GameStatusTests : IDisposable
         Sent(client, "\"group1Index\":1}");
         client.Until(() => client.Find("handView").transform.childCount == 3 && client.Shows("通行被随机放回至第1张与第2张之间"), "TX put back");
         Assert.Throws<Exception>(() => client.Find("GamePlayPanel/mask"));
+
+        Status(client, 221);
+        Pick(client, 0);
+        client.Click("SelectCardPanel/confirmBtn");
+        client.Until(() => client.Find("handView").transform.childCount == 2, "the given card gone");
+        Assert.Equal(2, HandCardModel.Instance.CardList.Count);
     }
 
     [Fact]
