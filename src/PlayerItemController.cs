@@ -214,6 +214,8 @@ public class PlayerItemController : MonoBehaviour
             }
             //设置计时器
             timer = obj.size;
+            // The server's size is fresh, so time spent in the background before it is not subtracted.
+            pauseTime = -1;
 
             // Started by name so the StopCoroutine calls on timerCor can stop it.
             timerCor = StartCoroutine("doWait");

@@ -173,9 +173,8 @@ public class PlayerItemModel : MonoBehaviour
             if (item.offline != Offline) {
                 Offline = item.offline;
             }
-            // This writes the field, not the Ai property, so AiOnChange is never raised from here.
             if (item.ai!=ai) {
-                ai = item.ai;
+                Ai = item.ai;
             }
             this.UserVO=item.userVO;
     }
@@ -186,6 +185,7 @@ public class PlayerItemModel : MonoBehaviour
     /// </summary>
     internal void setOpen(bool flag)
     {
+        Wsid = null;
         PlayerName =null;
         Identity = null;
         Status = -1;

@@ -43,7 +43,7 @@ public class PlayerItemView : XView
     public Action kickBtnAction;
     public Action playerOnHoldAction;
    private Vector2 startPos;
-    public static Coroutine playerStatusCoroutine;
+    public Coroutine playerStatusCoroutine;
     public static Coroutine playerNoJudgeCoroutine;
 
 
@@ -140,8 +140,7 @@ public class PlayerItemView : XView
 
     internal void StatusOnChange(PlayerItemModel obj)
     {
-        // The coroutine handle is static and shared by all seats, so a change on any seat stops
-        // another seat's pending hide.
+        // A change stops this seat's own pending hide.
         if (playerStatusCoroutine != null)
         {
             StopCoroutine(playerStatusCoroutine);

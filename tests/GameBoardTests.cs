@@ -45,6 +45,8 @@ public class GameBoardTests
 
     void Push(string type, string data) => Client.Push("alice", type, data);
 
+    static void Room(string players) => Client.Post("/test/room", "{\"no\":\"" + GlobalData.ROOMOBJ.no + "\",\"playerList\":[" + players + "]}");
+
     [Fact]
     public void StartedGameShowsBoardTurnAndTimer()
     {
@@ -68,6 +70,18 @@ public class GameBoardTests
         c.Until(() => c.Shows("timerText \"30\""), "the countdown");
         c.Wait(2.1f);
         Assert.Equal("28", c.Get<Text>("seat4/timer/timerText").text);
+
+        // two seats lose their status icons at once; the first one's new icon stays, the other's goes
+        Room("{\"email\":\"ai1@ai\",\"status\":201},{\"email\":\"ai2@ai\",\"status\":201}");
+        c.Until(() => c.Get<Image>("seat0/playerState").sprite.name == "201" && c.Get<Image>("seat1/playerState").sprite.name == "201", "the icons");
+        Room("{\"email\":\"ai1@ai\",\"status\":5},{\"email\":\"ai2@ai\",\"status\":5}");
+        c.Until(() => G.Rooms[0].playerList[1].status == 5 && GlobalData.ROOMOBJ.playerList[1].status == 5, "no icons");
+        c.Wait(0.3f);
+        Room("{\"email\":\"ai1@ai\",\"status\":201}");
+        c.Until(() => GlobalData.ROOMOBJ.playerList[1].status == 201, "the first icon again");
+        c.Wait(1.5f);
+        Assert.Equal("201", c.Get<Image>("seat0/playerState").sprite.name);
+        Assert.Throws<Exception>(() => c.Find("seat1/playerState"));
 
         // a card pressed right after another keeps its preview up
         Engine.Click(Card(0));

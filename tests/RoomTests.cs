@@ -65,6 +65,7 @@ public class RoomTests
         c.Until(() => On(c, "seat3/closeSeatTips") && On(c, "seat3/openSeatBtn"), "seat 3 closed");
         c.Type("aiDropdown", "2");
         c.Until(() => Text(c, "seat1/nickname") == "电脑1号" && Text(c, "seat2/nickname") == "电脑2号", "two AI players");
+        c.Until(() => On(c, "seat1/aiOption/ai") && On(c, "seat2/aiOption/ai"), "the AI marks");
         Assert.Equal(4, G.Rooms[0].limit);
 
         // The client is told bob owns the room; the server, which would take alice's requests, is not.
