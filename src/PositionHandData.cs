@@ -27,9 +27,13 @@ public class PositionHandData
         {
             return PositionHandData.group3Pos;
         }
-        else
+        else if (GlobalData.PLAYER_INDEX_MAP.ContainsKey(id))
         {
             return PositionHandData.playerPos[GlobalData.PLAYER_INDEX_MAP[id]];
+        }
+        else
+        {
+            return PositionHandData.group3Pos;
         }
     }
 }

@@ -119,6 +119,9 @@ public class GameBoardTests
         c.Until(() => Hand.childCount == 6, "the second card in the hand");
         c.Wait(1);
         Assert.Equal(6, ServerHand().Count);
+
+        Push("ANIM_EDIT_CARD", "{\"type\":\"1\",\"from\":\"left-the-room\",\"cardList\":[{\"code\":\"CG\"},{\"code\":\"FY\"}]}");
+        c.Until(() => Hand.childCount == 8, "the cards of a player no longer seated");
     }
 
     [Fact]
