@@ -140,6 +140,14 @@ public class StartPanel : BasePanel
             loadText.text = "已经下载：" + StrUtil.devide((int)www.downloadedBytes, 1048576) + "M";
             yield return null;
         }
+        // A failed download is not written or installed; the update dialog comes back.
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            loadText.text = "下载失败：" + www.error;
+            www.Dispose();
+            updateConfirm.SetActive(true);
+            yield break;
+        }
 
         byte[] buffer = new byte[3150];
         string dataPath = Application.persistentDataPath + "/" + DateTime.Now.Ticks + ".apk";
@@ -161,6 +169,7 @@ public class StartPanel : BasePanel
         loadText.text = "开始安装";
         TestPanel.Instance.append("www.downloadHandler:");
         TestPanel.Instance.append(www.downloadHandler.text);
+        www.Dispose();
         TestPanel.Instance.append("sqlite:");
         TestPanel.Instance.append("数据库？" + Application.persistentDataPath);
         TestPanel.Instance.append("本地目录：" + dataPath);
@@ -189,6 +198,7 @@ public class StartPanel : BasePanel
         }
         catch (Exception e)
         {
+            loadText.text = "安装失败：" + e.Message;
             TestPanel.Instance.append("安装失败：" + e.Message + "\r\n stack: " + e.StackTrace + "\r\n source: " + e.Source);
         }
     }

@@ -32,6 +32,19 @@ public class AccountTests
             string apk = Assert.Single(Directory.GetFiles(Application.persistentDataPath, "*.apk"));
             Assert.Equal(2048, new FileInfo(apk).Length);
             Assert.Contains("本地目录：" + apk, TestPanel.Instance.info.text);
+
+            client = Client.Boot();
+            client.Until(() => client.Shows("updateText"), "the update dialog");
+            string package = Path.Combine(G.DataDir, G.Version.packageFile);
+            File.Move(package, package + ".away"); // the server fails the download
+            try
+            {
+                client.Click("updateBtn");
+                client.Until(() => client.Shows("下载失败：HTTP/1.1 500"), "the failed download");
+            }
+            finally { File.Move(package + ".away", package); }
+            Assert.True(client.Shows("updateBtn"));
+            Assert.Empty(Directory.GetFiles(Application.persistentDataPath, "*.apk"));
         }
         finally { System.Environment.SetEnvironmentVariable("GAME_SERVER_VERSION", null); }
     }

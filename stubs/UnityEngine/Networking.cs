@@ -22,7 +22,7 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         public bool isDone => operation is not null && operation.done;
         public ulong downloadedBytes => (ulong)Interlocked.Read(ref received);
-        internal string error { get; private set; }
+        public string error { get; private set; }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
