@@ -74,6 +74,10 @@ public class LoginPanel : BasePanel
             }, error =>
             {
                 Debug.LogError("连接失败，不跳转");
+                ConfirmPanel.show("提示", "连接失败：" + error, () =>
+                {
+                    UIManager.Instance.PopPanel();
+                }, null);
             });
         });
 

@@ -44,6 +44,7 @@ public class StartPanel : BasePanel
                     UIManager.Instance.PushPanel("main");
                 }, error =>
                 {
+                    UIManager.Instance.PopPanel();
                     TipsItem.Instance.show("连接失败");
                     TestPanel.Instance.append("连接失败");
                 });
