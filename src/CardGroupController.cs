@@ -26,6 +26,12 @@ public class CardGroupController : MonoBehaviour {
         this.view.DrawCard += DrawCard;
     }
 
+    void OnDestroy () {
+        model.CardList1OnChange -= view.CardList1OnChange;
+        model.CardList2OnChange -= view.CardList2OnChange;
+        model.CardList3OnChange -= view.CardList3OnChange;
+    }
+
     private void DrawCard()
     {
         gamePlayService.drawCard(this.index);

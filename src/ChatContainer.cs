@@ -27,6 +27,12 @@ public class ChatContainer : MonoBehaviour {
         });
     }
 
+    void OnDestroy()
+    {
+        GamePlayPanel.ViewInit -= ViewInit;
+        DoWsMsgService.dealWithChatMsg -= this.dealWithChatMsg;
+    }
+
     public void ViewInit()
     {
         UIManager.Instance.ClearAllChild(chatContainer);

@@ -26,6 +26,11 @@ public class ChatSubPanel : MonoBehaviour
         TalkTips = talkTips;
     }
 
+    private void OnDestroy()
+    {
+        DoWsMsgService.dealWithChatMsg -= dealWithChatMsg;
+    }
+
     public void sendMessage()
     {
         if (StrUtil.isBlank(textInput.text))

@@ -7,7 +7,7 @@ using UnityEngine;
 
 /// <summary>
 /// Starts inactive and only hosts the animation and effect prefabs that it parents under itself.
-/// The handlers are subscribed in Awake and never removed.
+/// The handlers are subscribed in Awake and removed in OnDestroy.
 /// </summary>
 public class GamePlayAnim : MonoBehaviour {
 
@@ -23,6 +23,15 @@ public class GamePlayAnim : MonoBehaviour {
         GamePlayAnim.StartGameAction += startGameAction;
         GamePlayAnim.MyTurnAction += myTurnAction;
 
+    }
+
+    void OnDestroy()
+    {
+        DoWsMsgService.dealWithCardMoveMsg -= dealWithCardMoveMsg;
+        DoWsMsgService.dealWithAttackPlayMsg -= dealWithAttackPlayMsg;
+        GamePlayAnim.AnimTxAction -= animTxAction;
+        GamePlayAnim.StartGameAction -= startGameAction;
+        GamePlayAnim.MyTurnAction -= myTurnAction;
     }
 
     private void myTurnAction()

@@ -13,8 +13,7 @@ public class GamePlayPanel : BasePanel
 
     GamePlayModel model = GamePlayModel.Instance;
     /// <summary>
-    /// Handlers are attached once per panel instance; nothing shown detaches them, so a second
-    /// instance would receive every push twice.
+    /// Handlers are attached once per panel instance and detached when it is destroyed.
     /// </summary>
     private void Awake() {
         //房间通讯推送消息方法监听
@@ -43,6 +42,14 @@ public class GamePlayPanel : BasePanel
 
         gameOverPanel.transform.SetParent(this.transform);
         gameOverPanel.gameObject.SetActive(false);
+    }
+
+    private void OnDestroy() {
+        DoWsMsgService.dealWithRoomObj -= dealWidthRoomObj;
+        DoWsMsgService.dealWithGameOverMsg -= dealWithGameOverMsg;
+        DoWsMsgService.dealWithKickPlayerMsg -= dealWithKickPlayerMsg;
+        model.PlayerStatusOnChange -= putTxPanelView.PlayerStatusOnChange;
+        model.RoomStatusOnChange -= RoomStatusOnChange;
     }
 
     private void dealWithKickPlayerMsg(string obj) {

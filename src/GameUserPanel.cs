@@ -31,11 +31,16 @@ public class GameUserPanel : BasePanel
             userInfoView.initData(GlobalData.USERVO, true);
         });
 
-        // These subscribe to static events in Awake and never unsubscribe, so each Awake adds one
-        // more handler.
+        // These subscribe to static events in Awake; OnDestroy removes them.
         UserInfoView.ChangeAvatarAction += ChangeAvatarAction;
         LoadStoryAction += initStoryPanel;
         InitUserInfo += initUserPanel;
+    }
+
+    private void OnDestroy() {
+        UserInfoView.ChangeAvatarAction -= ChangeAvatarAction;
+        LoadStoryAction -= initStoryPanel;
+        InitUserInfo -= initUserPanel;
     }
 
 

@@ -34,8 +34,17 @@ public class HandCardController : MonoBehaviour
 
 
 
-        // Subscribed to a static event and never unsubscribed in the code shown.
         DoWsMsgService.dealWithCardEditMsg += dealWithCardEditMsg;
+    }
+
+    void OnDestroy()
+    {
+        model.AddCardVO -= view.AddCardVO;
+        model.RemoveHandCard -= view.RemoveHandCard;
+        model.ModCardVO -= view.ModHandCard;
+        gameModel.RoomStatusOnChange -= RoomStatusOnChange;
+        gameModel.PlayerStatusOnChange -= view.PlayerStatusOnChange;
+        DoWsMsgService.dealWithCardEditMsg -= dealWithCardEditMsg;
     }
 
     private void CardOnSelect(string type) {

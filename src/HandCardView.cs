@@ -180,14 +180,20 @@ public class HandCardView : MonoBehaviour
         BorderSubUtil.group1Border = group1Br;
         BorderSubUtil.group2Border = group2Br;
 
-        // Game over closes multi-select the same way the cancel arrow does; this handler is added
-        // and never removed.
-        DoWsMsgService.dealWithGameOverMsg += (res) =>
-        {
-            CancelOnClick();
-        };
+        // Game over closes multi-select the same way the cancel arrow does.
+        DoWsMsgService.dealWithGameOverMsg += dealWithGameOverMsg;
 
 
+    }
+
+    private void dealWithGameOverMsg(List<GameOverVO> res)
+    {
+        CancelOnClick();
+    }
+
+    void OnDestroy()
+    {
+        DoWsMsgService.dealWithGameOverMsg -= dealWithGameOverMsg;
     }
 
     /// <summary>

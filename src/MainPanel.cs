@@ -30,7 +30,16 @@ public class MainPanel : BasePanel
         UserInfoView.ChangeAvatarAction += ChangeAvatarAction;
         UserInfoView.ChangeSkinAction += ChangeSkinAction;
         tutorialBtn.onClick.AddListener(() => { UIManager.Instance.PushPanel("tutorial"); });
-        DoWsMsgService.dealWithIdleUserChange += (res) => { userCount.text = "" + res.Count; };
+        DoWsMsgService.dealWithIdleUserChange += dealWithIdleUserChange;
+    }
+
+    private void dealWithIdleUserChange(List<UserVO> res) { userCount.text = "" + res.Count; }
+
+    void OnDestroy()
+    {
+        UserInfoView.ChangeAvatarAction -= ChangeAvatarAction;
+        UserInfoView.ChangeSkinAction -= ChangeSkinAction;
+        DoWsMsgService.dealWithIdleUserChange -= dealWithIdleUserChange;
     }
 
     public override void OnEnter()

@@ -23,6 +23,11 @@ public class OnlineUserListView : MonoBehaviour
         DoWsMsgService.dealWithIdleUserChange += refreshList;
     }
 
+    void OnDestroy()
+    {
+        DoWsMsgService.dealWithIdleUserChange -= refreshList;
+    }
+
     // Use this for initialization
     void Start()
     {

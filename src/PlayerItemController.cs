@@ -72,6 +72,14 @@ public class PlayerItemController : MonoBehaviour
         DoWsMsgService.dealWithRoomTimerMsg += dealWithRoomTimerMsg;
     }
 
+    void OnDestroy()
+    {
+        gamePlayModel.RoomStatusOnChange -= view.RoomStatusOnChange;
+        gamePlayModel.PlayerStatusOnChange -= PlayerStatusOnChange;
+        gamePlayModel.CurPlayerEmailOnChange -= CurPlayerEmailOnChange;
+        DoWsMsgService.dealWithRoomTimerMsg -= dealWithRoomTimerMsg;
+    }
+
 
     void Update()
     {

@@ -19,6 +19,14 @@ public class PlayerListController : MonoBehaviour
         CloseAllTimer += closeAllTimer;
     }
 
+    private void OnDestroy()
+    {
+        model.PlayerListOnChange -= new Action<GamePlayModel>(PlayerListOnChange);
+        model.LimitOnChange -= new Action<GamePlayModel>(view.LimitOnChange);
+        model.ViewInit -= new Action(view.ViewInit);
+        CloseAllTimer -= closeAllTimer;
+    }
+
     private void closeAllTimer()
     {
         GameObject[] playerViewArr = view.getPlayerList();

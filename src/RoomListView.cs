@@ -18,6 +18,12 @@ public class RoomListView : MonoBehaviour
         DoWsMsgService.dealWithRoomAttrChange += dealWithRoomAttrChange;
         roomItemOnClickAction += RoomItemOnClickAction;
     }
+
+    private void OnDestroy()
+    {
+        DoWsMsgService.dealWithRoomAttrChange -= dealWithRoomAttrChange;
+        roomItemOnClickAction -= RoomItemOnClickAction;
+    }
     
     
 

@@ -32,6 +32,17 @@ public class RoomStatusController : MonoBehaviour
         view.btnStartGame.gameObject.SetActive(false);
     }
 
+    private void OnDestroy()
+    {
+        model.RoomStatusOnChange-= view.RoomStatusOnChange;
+        model.IsOwnerOnChange-= view.RoomStatusOnChange;
+        model.PlayerStatusOnChange-= view.RoomStatusOnChange;
+        model.RoomSeqOnChange-= view.RoomSeqOnChange;
+        model.RoomDegreeOnChange-= view.RoomDegreeOnChange;
+        model.RoomBottomOnChange-= view.RoomBottomOnChange;
+        model.ViewInit -= view.ViewInit;
+    }
+
     private void SetAiNum(int num)
     {
         gamePlayService.setAiNum(num);
