@@ -118,6 +118,8 @@ public class GamePlayPanel : BasePanel
         }
         if ( obj.curPlayer!=null && !obj.curPlayer.userVO.email.Equals( model.CurPlayerEmail ) ) {
             model.CurPlayerEmail = obj.curPlayer.userVO.email;
+        }else if ( obj.curPlayer == null && model.CurPlayerEmail != null ) {
+            model.CurPlayerEmail = null;
         }
         if ( !obj.seq.Equals( model.Seq ) ) {
             model.Seq = obj.seq;

@@ -382,7 +382,7 @@ public class PutTxPanelView : MonoBehaviour {
         // 999 picks a random slot. Positive numbers count from 1 at the front, and negative
         // numbers count from the back. With 5 cards, 2 gives index 1 and -2 gives index 3.
         if (num == 999) {
-            idx = UnityEngine.Random.Range(0, size-1);
+            idx = UnityEngine.Random.Range(0, size);
         }else if (num > 0) {
             idx = num - 1;
         }else if (num < 0) {

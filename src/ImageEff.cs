@@ -80,6 +80,13 @@ public class ImageEff : MonoBehaviour, IBeginDragHandler, IEventSystemHandler, I
         if (Input.touchCount > 1)
         {
             this.isSinglePressing = false;
+            // A new pinch starts from where the two fingers are now.
+            if (Input.GetTouch(1).phase == TouchPhase.Began)
+            {
+                oldops1 = Input.GetTouch(0).position;
+                oldops2 = Input.GetTouch(1).position;
+                return;
+            }
             //判断两根手指是否有移动
 
             if (Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(1).phase == TouchPhase.Moved)

@@ -37,6 +37,9 @@ public class NoticeItem : MonoBehaviour
             hide();
             success();
         });
+        // The last prompt's timer is stopped, so it can't hide this one early.
+        if (testCoroutine != null)
+            StopCoroutine(testCoroutine);
         testCoroutine = StartCoroutine(doWait());
     }
 

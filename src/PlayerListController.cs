@@ -1,6 +1,7 @@
 using Assets.Scripts.Model.Request;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class PlayerListController : MonoBehaviour
@@ -69,9 +70,8 @@ public class PlayerListController : MonoBehaviour
                 {
                     model.PlayerStatus = myModel.Status;
                 }
-                // Hand cards are replaced only when the count differs, so a same-size change of
-                // content is not pushed.
-                if (myModel.CardNum != model.HandCardList.Count)
+                // Hand cards are replaced when the count or the cards differ.
+                if (myModel.CardNum != model.HandCardList.Count || !play.cardList.Select(c => c.code).SequenceEqual(model.HandCardList.Select(c => c.code)))
                 {
                     model.HandCardList = play.cardList;
                 }

@@ -126,13 +126,15 @@ public class StoryInfoView : MonoBehaviour
         // unlocking is set only by clicking a locked entry. Calling this before any such click
         // leaves it null.
         Debug.Log(unlocking.chapter+"."+unlocking.section);
+        // The callback keeps the entry unlocked here, even if another locked entry is clicked meanwhile.
+        StoryVO story = unlocking;
         mainService.unlockStory(unlocking.chapter, unlocking.section, (s) =>
         {
             // The story lists are reloaded before the panel jumps to the new section and rebuilds,
             // so the new entry appears as unlocked.
             commonService.loadStory(() =>
             {
-                GameUserPanel.LoadStoryAction(unlocking);
+                GameUserPanel.LoadStoryAction(story);
                 initChapters();
             });
         });

@@ -50,11 +50,11 @@ public class UserInfoView : MonoBehaviour
             mainService.changeUserInfo("declar", val, res =>
             {
                 GlobalData.USERVO.declar = val;
+                TipsItem.Instance.show("宣言修改成功");
             }, err =>
             {
                 userInfo.text = GlobalData.USERVO.declar;
             });
-            TipsItem.Instance.show("宣言修改成功");
         });
         bg.onClick.AddListener(() =>
         {
