@@ -117,8 +117,7 @@ async Task Socket(HttpContext ctx, string wsid)
         ctx.Response.StatusCode = account == null ? 403 : 400;
         return;
     }
-    var conn = new Conn { Ws = await ctx.WebSockets.AcceptWebSocketAsync(), Ctx = ctx, Wsid = wsid };
-    var sending = conn.SendLoop();
+    var conn = new Conn { Ctx = ctx, Wsid = wsid };
     lock (G.Lock)
     {
         if (G.Conns.TryGetValue(wsid, out var old)) old.Close();
@@ -129,8 +128,11 @@ async Task Socket(HttpContext ctx, string wsid)
     }
     var buffer = new byte[8192];
     var message = new MemoryStream();
+    var sending = Task.CompletedTask;
     try
     {
+        conn.Ws = await ctx.WebSockets.AcceptWebSocketAsync(); // online before the client sees the handshake
+        sending = conn.SendLoop();
         while (conn.Ws.State == WebSocketState.Open)
         {
             var got = await conn.Ws.ReceiveAsync(buffer, ctx.RequestAborted);
