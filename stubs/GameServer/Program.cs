@@ -40,6 +40,8 @@ var app = builder.Build();
 app.UseWebSockets(new WebSocketOptions { KeepAliveInterval = TimeSpan.FromSeconds(30) });
 
 var handlers = new Dictionary<string, Func<Req, object>>();
+// One answer at a time, written before a socket that opens after it counts online.
+var answering = new SemaphoreSlim(1, 1);
 Api.Users(handlers);
 Api.Rooms(handlers);
 Api.Cards(handlers);
@@ -63,17 +65,22 @@ app.Run(async ctx =>
         return;
     }
     var raw = await new StreamReader(ctx.Request.Body, Encoding.UTF8).ReadToEndAsync();
-    ResultVO result;
-    lock (G.Lock)
+    await answering.WaitAsync();
+    try
     {
-        result = Handle(ctx, path, raw);
-        G.Sync();
+        ResultVO result;
+        lock (G.Lock)
+        {
+            result = Handle(ctx, path, raw);
+            G.Sync();
+        }
+        var shortBody = raw.Length > 160 ? raw[..160] + "…" : raw;
+        Console.WriteLine($"{DateTime.Now:HH:mm:ss} {ctx.Request.Method} {path}{ctx.Request.QueryString} {shortBody} -> "
+            + (result.success ? "ok" : "refused: " + result.message));
+        ctx.Response.ContentType = "application/json;charset=utf-8";
+        await ctx.Response.WriteAsync(G.Json(result));
     }
-    var shortBody = raw.Length > 160 ? raw[..160] + "…" : raw;
-    Console.WriteLine($"{DateTime.Now:HH:mm:ss} {ctx.Request.Method} {path}{ctx.Request.QueryString} {shortBody} -> "
-        + (result.success ? "ok" : "refused: " + result.message));
-    ctx.Response.ContentType = "application/json;charset=utf-8";
-    await ctx.Response.WriteAsync(G.Json(result));
+    finally { answering.Release(); }
 });
 
 await app.StartAsync();
@@ -118,14 +125,19 @@ async Task Socket(HttpContext ctx, string wsid)
         return;
     }
     var conn = new Conn { Ctx = ctx, Wsid = wsid };
-    lock (G.Lock)
+    await answering.WaitAsync();
+    try
     {
-        if (G.Conns.TryGetValue(wsid, out var old)) old.Close();
-        G.Conns[wsid] = conn;
-        SetOffline(account, false);
-        Console.WriteLine($"{DateTime.Now:HH:mm:ss} socket open: {account.vo.name}");
-        G.Sync();
+        lock (G.Lock)
+        {
+            if (G.Conns.TryGetValue(wsid, out var old)) old.Close();
+            G.Conns[wsid] = conn;
+            SetOffline(account, false);
+            Console.WriteLine($"{DateTime.Now:HH:mm:ss} socket open: {account.vo.name}");
+            G.Sync();
+        }
     }
+    finally { answering.Release(); }
     var buffer = new byte[8192];
     var message = new MemoryStream();
     var sending = Task.CompletedTask;
