@@ -51,9 +51,10 @@ namespace UnityEngine
             inStep = true;
             Time.time += dt;
             Time.deltaTime = dt;
-            for (int n = posted.Count; n > 0 && posted.TryDequeue(out var action); n--) Safe(action);
             var all = Behaviours();
             foreach (var b in all) if (!b.started && b.Alive && b.isOn) { b.started = true; Call(b, "Start"); }
+            // The network's callbacks come in an Update, so after the Starts that are due.
+            for (int n = posted.Count; n > 0 && posted.TryDequeue(out var action); n--) Safe(action);
             foreach (var b in all) if (b.started && b.Alive && b.isOn) Call(b, "Update");
             foreach (var c in coroutines.ToArray())
                 if (!c.done && c.wait != Coroutine.Wait.EndOfFrame && Ready(c)) Resume(c);
