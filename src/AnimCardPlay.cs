@@ -55,7 +55,7 @@ public class AnimCardPlay : MonoBehaviour {
         transform.GetComponent<RectTransform>().DOScale(Vector3.one, 0);
         transform.GetComponent<Image>().DOFade(1, 0);
         transform.GetComponent<RectTransform>().DOAnchorPos(to, 1);
-        transform.GetComponent<Image>().DOFade(0.2f, 1); ;
+        transform.GetComponent<Image>().DOFade(0.2f, 1);
         transform.GetComponent<RectTransform>().DOScale(Vector3.one, 1);
 
         // The one-second wait matches the one-second move and fade, so the object is removed just

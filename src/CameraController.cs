@@ -8,7 +8,7 @@ public class CameraController : MonoBehaviour
         float sub = 1920 - windowWidth;
         if (sub > 0)
         {
-            ((Component)transform).GetComponent<Camera>().fieldOfView = 60 + (sub * 60 / 1920);
+            transform.GetComponent<Camera>().fieldOfView = 60 + (sub * 60 / 1920);
         }
     }
 

@@ -30,7 +30,7 @@ public class CardTurnItem : MonoBehaviour {
     void Awake () {
 		mySequence = DOTween.Sequence();
         gameObject.GetComponent<Button>().onClick.AddListener(drawCard);
-        material = (Material)gameObject.GetComponent<Image>().material;
+        material = gameObject.GetComponent<Image>().material;
 
     }
 	

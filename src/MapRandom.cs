@@ -16,7 +16,7 @@ public class MapRandom : MonoBehaviour
             int _rd = Random.Range(0,renders.Length);
             for (int i = 0; i < renders.Length; i++)
             {
-                renders[i].gameObject.SetActive(i == _rd ? true : false);
+                renders[i].gameObject.SetActive(i == _rd);
             }
         }
     }

@@ -212,7 +212,7 @@ public class PlayerItemView : XView
         if (obj.Identity!=null) {
             for (int i = 0; i < identity.transform.childCount; i++)
             {
-                Component child = identity.transform.GetChild(i);
+                Transform child = identity.transform.GetChild(i);
                 bool flag = child.gameObject.name.Equals(obj.Identity);
                 child.gameObject.SetActive(flag);
             }

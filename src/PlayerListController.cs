@@ -12,19 +12,19 @@ public class PlayerListController : MonoBehaviour
     private void Awake()
     {
         view = this.transform.GetComponent<PlayerListView>();
-        model.PlayerListOnChange +=  new Action<GamePlayModel>(PlayerListOnChange);
-        model.LimitOnChange += new Action<GamePlayModel>(view.LimitOnChange);
+        model.PlayerListOnChange += PlayerListOnChange;
+        model.LimitOnChange += view.LimitOnChange;
         
-        model.ViewInit += new Action(view.ViewInit);
+        model.ViewInit += view.ViewInit;
 
         CloseAllTimer += closeAllTimer;
     }
 
     private void OnDestroy()
     {
-        model.PlayerListOnChange -= new Action<GamePlayModel>(PlayerListOnChange);
-        model.LimitOnChange -= new Action<GamePlayModel>(view.LimitOnChange);
-        model.ViewInit -= new Action(view.ViewInit);
+        model.PlayerListOnChange -= PlayerListOnChange;
+        model.LimitOnChange -= view.LimitOnChange;
+        model.ViewInit -= view.ViewInit;
         CloseAllTimer -= closeAllTimer;
     }
 

@@ -86,7 +86,7 @@ public class RoomStatusView : XView
         }
         // This expects the first child of degree to hold two digit images, in order.
         Transform firstGo = degree.GetChild(0).GetChild(0);
-        Component secondGo = degree.GetChild(0).GetChild(1);
+        Transform secondGo = degree.GetChild(0).GetChild(1);
         firstGo.gameObject.SetActive(first != null);
         // For a single digit, second is null, so the second slot is hidden even though it still
         // gets a sprite and a colour.

@@ -113,7 +113,7 @@ public class UIManager
             topPanel.OnExit();
         }
         //显示当前的界面
-        BasePanel panel = GetPanel(panelType); ;
+        BasePanel panel = GetPanel(panelType);
         panelStack.Push(panel);
         // Pushing a type that is already in the stack adds the same instance again and moves it to
         // the new depth.

@@ -11,8 +11,7 @@ public class WordOutPut : MonoBehaviour
     void Start()
     {
         myText = GetComponent<Text>();
-        string n = myText.text;
-        PrintWord(n);
+        PrintWord(myText.text);
     }
 
     // Update is called once per frame
