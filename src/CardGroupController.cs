@@ -12,7 +12,7 @@ public class CardGroupController : MonoBehaviour {
 
     private GamePlayService gamePlayService;
     private int index;
-    private CardVO cardVO1;
+    private CardVO cardVO;
 
     private GamePlayModel model = GamePlayModel.Instance;
 
@@ -55,8 +55,8 @@ public class CardGroupController : MonoBehaviour {
             RoomPlayerDrawCardMsg msg = JsonConvert.DeserializeObject<RoomPlayerDrawCardMsg>(res.ToString());
             // This index is sent back unchanged by DrawCard once the flip animation ends.
             this.index = msg.index;
-            this.cardVO1 = msg.cardVO;
-            this.view.getDrawCard(cardVO1);
+            this.cardVO = msg.cardVO;
+            this.view.getDrawCard(cardVO);
         }, delegate (string error)
         {
             TipsItem.Instance.show(error);

@@ -25,7 +25,7 @@ public class CardTurnItem : MonoBehaviour {
     public CardGroupView parent;
     private Sequence mySequence;
 
-    private Coroutine testCoroutine;
+    private Coroutine waitCoroutine;
 
     void Awake () {
 		mySequence = DOTween.Sequence();
@@ -72,7 +72,7 @@ public class CardTurnItem : MonoBehaviour {
                     // The auto-close timer starts only if the object is still active, because a
                     // click may have closed it mid-flip.
                     if (gameObject.activeInHierarchy) {
-                        testCoroutine = StartCoroutine(doWait());
+                        waitCoroutine = StartCoroutine(doWait());
                     }
                 });
 			});
@@ -106,9 +106,9 @@ public class CardTurnItem : MonoBehaviour {
         this.parent.DrawCard();  
         // Stopping the timer prevents a second DrawCard when the card was clicked before the three
         // seconds ran out.
-        if (testCoroutine != null)
+        if (waitCoroutine != null)
         {
-            StopCoroutine(testCoroutine);
+            StopCoroutine(waitCoroutine);
         }
     }
 

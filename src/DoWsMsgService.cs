@@ -109,8 +109,8 @@ public class DoWsMsgService
             }
             else if ("ROOM_START_TIMER".Equals(msgInfo.type))
             {
-                PlayerExtraData msg2 = JsonConvert.DeserializeObject<PlayerExtraData>(msgInfo.data.ToString());
-                dealWithRoomTimerMsg?.Invoke(msg2);
+                PlayerExtraData timerMsg = JsonConvert.DeserializeObject<PlayerExtraData>(msgInfo.data.ToString());
+                dealWithRoomTimerMsg?.Invoke(timerMsg);
             }
             else if ("ROOM_ATTR_CHANGE".Equals(msgInfo.type))
             {

@@ -17,7 +17,7 @@ public class GamePlayPanel : BasePanel
     /// </summary>
     private void Awake() {
         //房间通讯推送消息方法监听
-        DoWsMsgService.dealWithRoomObj += dealWidthRoomObj;
+        DoWsMsgService.dealWithRoomObj += dealWithRoomObj;
         DoWsMsgService.dealWithGameOverMsg += dealWithGameOverMsg;
         DoWsMsgService.dealWithKickPlayerMsg += dealWithKickPlayerMsg;
         // putTxPanelView must already be assigned in the inspector before Awake, or this
@@ -45,7 +45,7 @@ public class GamePlayPanel : BasePanel
     }
 
     private void OnDestroy() {
-        DoWsMsgService.dealWithRoomObj -= dealWidthRoomObj;
+        DoWsMsgService.dealWithRoomObj -= dealWithRoomObj;
         DoWsMsgService.dealWithGameOverMsg -= dealWithGameOverMsg;
         DoWsMsgService.dealWithKickPlayerMsg -= dealWithKickPlayerMsg;
         model.PlayerStatusOnChange -= putTxPanelView.PlayerStatusOnChange;
@@ -98,7 +98,7 @@ public class GamePlayPanel : BasePanel
     /// Each field is compared first so a view only hears about real changes, since the model
     /// setters fire unconditionally.
     /// </summary>
-    private void dealWidthRoomObj(RoomObj obj) {
+    private void dealWithRoomObj(RoomObj obj) {
         // Status 2 hides the online user list; the same status blocks owner actions in
         // GamePlayService.
         onlineUserListView.gameObject.SetActive((obj.status != 2));

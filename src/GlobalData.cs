@@ -111,24 +111,24 @@ public class GlobalData
         MYSTORYIDX = list;
     }
 
-    internal static object[] getAvalibleCard()
+    internal static object[] getAvailableCard()
     {
-        return GlobalData.getAvalibleCard(GlobalData.getCurPlayer().cardList);
+        return GlobalData.getAvailableCard(GlobalData.getCurPlayer().cardList);
     }
 
-    public static object[] getAvalibleCard(List<CardVO> cardList)
+    public static object[] getAvailableCard(List<CardVO> cardList)
     {
-        List<CardVO> _temp = new List<CardVO>();
+        List<CardVO> availableList = new List<CardVO>();
         List<int> idxList = new List<int>();
         for (int i = 0; i < cardList.Count; i++)
         {
             if (cardList[i].status != 1)
             {
-                _temp.Add(cardList[i]);
+                availableList.Add(cardList[i]);
                 idxList.Add(i);
             }
         }
-        return new object[2] { _temp , idxList };
+        return new object[2] { availableList , idxList };
     }
 
     internal static string randomTalk(string identity)

@@ -14,14 +14,14 @@ public class GtlButton : MonoBehaviour, IPointerClickHandler, IDragHandler, IBeg
     public UnityEvent onHold = new UnityEvent();
     float lastDownTime = 0;
     float lastClickTime = 0;
-    bool inHoding = false;
+    bool inHolding = false;
 
    
 
     // Update is called once per frame
     void Update()
     {
-        if (inHoding && Time.time - lastDownTime > 0.5f)
+        if (inHolding && Time.time - lastDownTime > 0.5f)
         { 
             Debug.Log("mouse down ing....");
             this.onHold.Invoke();
@@ -56,14 +56,14 @@ public class GtlButton : MonoBehaviour, IPointerClickHandler, IDragHandler, IBeg
     public void OnPointerDown(PointerEventData eventData)
     {
         Debug.Log("mouse down");
-        inHoding = true;
+        inHolding = true;
         lastDownTime = Time.time;
         this.onPointerDown.Invoke();
     }
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        inHoding = false;
+        inHolding = false;
         if (Time.time - lastDownTime < 0.5f)
         {
             this.onClick.Invoke();

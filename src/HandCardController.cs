@@ -189,10 +189,10 @@ private void EventCardOnSelect(string type, List<int> indexList) {
         if (obj.RoomStatus == 2)
         {
             //如果开局了
-            PlayerVO curpalyer = GlobalData.getCurPlayer();
+            PlayerVO curPlayer = GlobalData.getCurPlayer();
 
-            for (int i = 0;i < curpalyer.cardList.Count;i++) {
-                model.addCardVO("1",curpalyer.cardList[i]);
+            for (int i = 0;i < curPlayer.cardList.Count;i++) {
+                model.addCardVO("1",curPlayer.cardList[i]);
             }
             
         }else {

@@ -242,7 +242,7 @@ public class HandCardView : MonoBehaviour
         {
             this.StartCoroutine(GameObjectUtil.doWait(() =>
             {
-                var res = GlobalData.getAvalibleCard();
+                var res = GlobalData.getAvailableCard();
                 var resDisplay = (List<CardVO>)res[0];
                 var resIndex = (List<int>)res[1];
 
@@ -265,7 +265,7 @@ public class HandCardView : MonoBehaviour
             Debug.Log("准备弹出抢劫弹框");
             this.StartCoroutine(GameObjectUtil.doWait(() =>
             {
-                var res = GlobalData.getAvalibleCard(ModelUtil.getFromPlayerVO(GlobalData.getCurPlayer()).cardList);
+                var res = GlobalData.getAvailableCard(ModelUtil.getFromPlayerVO(GlobalData.getCurPlayer()).cardList);
                 var resDisplay = (List<CardVO>)res[0];
                 var resIndex = (List<int>)res[1];
 
@@ -305,14 +305,14 @@ public class HandCardView : MonoBehaviour
             this.StartCoroutine(GameObjectUtil.doWait(() =>
             {
                 PlayerExtraData peData = JsonConvert.DeserializeObject<PlayerExtraData>(GlobalData.getCurPlayer().extraData.ToString());
-                var res = GlobalData.getAvalibleCard(peData.cardList);
+                var res = GlobalData.getAvailableCard(peData.cardList);
                 var resDisplay = (List<CardVO>)res[0];
                 var resIndex = (List<int>)res[1];
 
                 // Two cards are required when more than one is selectable, otherwise one; e.g. 5
                 // selectable gives 2, 1 gives 1.
-                var asyncNum = resIndex.Count > 1 ? 2 : 1;
-                SelectCardPanel.Instance.setup("选择" + asyncNum + "张卡牌进行封印", asyncNum, 0, 0, ModelUtil.getBack(resDisplay.Count), resIndex, (resList) =>
+                var selectNum = resIndex.Count > 1 ? 2 : 1;
+                SelectCardPanel.Instance.setup("选择" + selectNum + "张卡牌进行封印", selectNum, 0, 0, ModelUtil.getBack(resDisplay.Count), resIndex, (resList) =>
                 {
                     EventCardOnSelect("FY", resList);
                 });
@@ -379,7 +379,7 @@ public class HandCardView : MonoBehaviour
             this.StartCoroutine(GameObjectUtil.doWait(() =>
             {
                 var peData = JsonConvert.DeserializeObject<PlayerExtraData>(GlobalData.getCurPlayer().extraData.ToString());
-                var res = GlobalData.getAvalibleCard();
+                var res = GlobalData.getAvailableCard();
                 var resDisplay = (List<CardVO>)res[0];
                 var resIndex = (List<int>)res[1];
 
@@ -395,7 +395,7 @@ public class HandCardView : MonoBehaviour
             Debug.Log("挥霍阶段");
             this.StartCoroutine(GameObjectUtil.doWait(() =>
             {
-                var res = GlobalData.getAvalibleCard();
+                var res = GlobalData.getAvailableCard();
                 var resDisplay = (List<CardVO>)res[0];
                 var resIndex = (List<int>)res[1];
 
@@ -469,13 +469,13 @@ public class HandCardView : MonoBehaviour
 
     internal void AddCardVO(string from, CardVO cardVO)
     {
-        GameObject tmp = UIManager.Instance.instantiate("items/CardItem");
-        tmp.transform.SetParent(transform);
+        GameObject cardGo = UIManager.Instance.instantiate("items/CardItem");
+        cardGo.transform.SetParent(transform);
         // The new card is the last child, so its index equals the old count; positions are not
         // recalculated here.
         int index = transform.childCount - 1;
 
-        CardItemController cardCtrl = tmp.GetComponent<CardItemController>();
+        CardItemController cardCtrl = cardGo.GetComponent<CardItemController>();
         cardCtrl.model.CardVO = cardVO;
         cardCtrl.model.From = from;
         cardCtrl.model.Index = index;
@@ -484,8 +484,8 @@ public class HandCardView : MonoBehaviour
         cardCtrl.view.parent = this;
 
         // Sets alpha to zero instantly, then fades in over 0.2 s.
-        tmp.transform.GetComponent<Image>().DOFade(0, 0f);
-        tmp.transform.GetComponent<Image>().DOFade(1, 0.2f);
+        cardGo.transform.GetComponent<Image>().DOFade(0, 0f);
+        cardGo.transform.GetComponent<Image>().DOFade(1, 0.2f);
     }
 
     internal void RemoveHandCard(int index)

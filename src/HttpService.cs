@@ -13,21 +13,21 @@ public class HttpService
     {
         try
         {
-            string _temp = "";
+            string query = "";
             if (mu != null)
             {
                 Dictionary<string, object> mp = mu.get();
                 if (mp != null)
                 {
-                    foreach (var enu in mp.Keys)
+                    foreach (var key in mp.Keys)
                     {
-                        _temp += enu + "=" + Uri.EscapeDataString(mp[enu].ToString()) + "&";
+                        query += key + "=" + Uri.EscapeDataString(mp[key].ToString()) + "&";
                     }
                 }
             }
-            UnityEngine.Debug.Log("HTTP GET请求: " + GlobalData.URL + url + "?" + _temp);
-            UnityEngine.Debug.Log("请求参数: " + _temp);
-            HTTPRequest request = new HTTPRequest(new Uri(GlobalData.URL + url+ "?" + _temp), HTTPMethods.Get, false, delegate (HTTPRequest req, HTTPResponse res)
+            UnityEngine.Debug.Log("HTTP GET请求: " + GlobalData.URL + url + "?" + query);
+            UnityEngine.Debug.Log("请求参数: " + query);
+            HTTPRequest request = new HTTPRequest(new Uri(GlobalData.URL + url+ "?" + query), HTTPMethods.Get, false, delegate (HTTPRequest req, HTTPResponse res)
             {
                 dealResponse(req, res, success, error, final);
             });
@@ -48,15 +48,15 @@ public class HttpService
     {
         try
         {
-            string _temp = JsonConvert.SerializeObject(mu.get());
+            string json = JsonConvert.SerializeObject(mu.get());
             UnityEngine.Debug.Log("HTTP POST请求:" + GlobalData.URL + url);
-            UnityEngine.Debug.Log("请求参数: " + _temp);
+            UnityEngine.Debug.Log("请求参数: " + json);
             HTTPRequest request = new HTTPRequest(new Uri(GlobalData.URL + url), HTTPMethods.Post, false, delegate (HTTPRequest req, HTTPResponse res)
             {
                 dealResponse(req, res, success, error, final);
             });
             request.SetHeader("Content-Type", "application/json;charset=utf-8");
-            request.RawData = Encoding.UTF8.GetBytes(_temp);
+            request.RawData = Encoding.UTF8.GetBytes(json);
             request.Send();
             return;
         }catch (Exception ex){

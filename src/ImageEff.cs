@@ -94,7 +94,7 @@ public class ImageEff : MonoBehaviour, IBeginDragHandler, IEventSystemHandler, I
                 Vector2 newps1 = Input.GetTouch(0).position;
                 Vector2 newps2 = Input.GetTouch(1).position;
                 //判断两次距离
-                if (isEnlargc(oldops1, oldops2, newps1, newps2))
+                if (isEnlarge(oldops1, oldops2, newps1, newps2))
                 {
                     //放大
                     float s = this.transform.GetComponent<RectTransform>().localScale.z + 0.02f;
@@ -121,7 +121,7 @@ public class ImageEff : MonoBehaviour, IBeginDragHandler, IEventSystemHandler, I
     }
 
 
-    bool isEnlargc(Vector2 op1, Vector2 op2, Vector2 np1, Vector2 np2)
+    bool isEnlarge(Vector2 op1, Vector2 op2, Vector2 np1, Vector2 np2)
     {
         //上一次两个触摸点的距离
         float oldDistance = Mathf.Sqrt((op1.x - op2.x) * (op1.x - op2.x) + (op1.y - op2.y) * (op1.y - op2.y));

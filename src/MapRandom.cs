@@ -13,10 +13,10 @@ public class MapRandom : MonoBehaviour
         }
         if(renders.Length != 0)
         {
-            int _rd = Random.Range(0,renders.Length);
+            int index = Random.Range(0,renders.Length);
             for (int i = 0; i < renders.Length; i++)
             {
-                renders[i].gameObject.SetActive(i == _rd);
+                renders[i].gameObject.SetActive(i == index);
             }
         }
     }

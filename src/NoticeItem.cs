@@ -22,7 +22,7 @@ public class NoticeItem : MonoBehaviour
         Instance = this;
     }
 
-    Coroutine testCoroutine;
+    Coroutine waitCoroutine;
 
     public void show(string msg, System.Action success)
     {
@@ -38,15 +38,15 @@ public class NoticeItem : MonoBehaviour
             success();
         });
         // The last prompt's timer is stopped, so it can't hide this one early.
-        if (testCoroutine != null)
-            StopCoroutine(testCoroutine);
-        testCoroutine = StartCoroutine(doWait());
+        if (waitCoroutine != null)
+            StopCoroutine(waitCoroutine);
+        waitCoroutine = StartCoroutine(doWait());
     }
 
     internal void hide()
     {
-        if (testCoroutine != null)
-            StopCoroutine(testCoroutine);
+        if (waitCoroutine != null)
+            StopCoroutine(waitCoroutine);
         this.transform.GetComponent<Image>().DOFade(0, 0);
         this.gameObject.SetActive(false);
     }

@@ -55,9 +55,9 @@ public class OnlineUserListView : MonoBehaviour
         Debug.Log(">>>>" + list.Count);
         for (int i = 0; i < list.Count; i++)
         {
-            GameObject tmp = UIManager.Instance.instantiate("items/UserItem");
-            tmp.transform.SetParent(content);
-            tmp.GetComponent<UserItem>().setUserVO(list[i]);
+            GameObject userGo = UIManager.Instance.instantiate("items/UserItem");
+            userGo.transform.SetParent(content);
+            userGo.GetComponent<UserItem>().setUserVO(list[i]);
         }
 
 

@@ -27,7 +27,7 @@ public class PlayerInfoView : MonoBehaviour {
         playerName.text = model.PlayerName;
         playerHonor.text = "荣誉: 外乡人";
         pointText.text = "积分: "+model.UserVO.point;
-        declarText.text = StrUtil.isBlank(model.UserVO.declar) ? UserInfoAbsView.t : model.UserVO.declar;
+        declarText.text = StrUtil.isBlank(model.UserVO.declar) ? UserInfoAbsView.defaultDeclar : model.UserVO.declar;
         skillText.text = GlobalData.dictMap[model.Identity].value + "技能：" + GlobalData.dictMap[model.Identity].desc + "\r\n" + GlobalData.dictMap[model.Identity].extra;
         gameObject.SetActive(true);
 

@@ -247,10 +247,10 @@ public class PlayerItemController : MonoBehaviour
 
     public int GetSubSeconds(DateTime startTimer, DateTime endTimer)
     {
-        TimeSpan starTimeSpan = new TimeSpan(startTimer.Ticks);
+        TimeSpan startTimeSpan = new TimeSpan(startTimer.Ticks);
         TimeSpan endTimeSpan = new TimeSpan(endTimer.Ticks);
         // Duration() makes the result non-negative even if the clock went backwards.
-        TimeSpan sub = endTimeSpan.Subtract(starTimeSpan).Duration();
+        TimeSpan sub = endTimeSpan.Subtract(startTimeSpan).Duration();
         return (int)sub.TotalSeconds;
     }
 

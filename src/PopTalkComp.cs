@@ -10,7 +10,7 @@ public class PopTalkComp : MonoBehaviour
     private Vector2 minSize=new Vector2(0,100);
     private Vector2 startSize=new Vector2(280,100);
 
-    private Coroutine c;
+    private Coroutine hideCoroutine;
 
     private void Awake()
     {
@@ -25,15 +25,15 @@ public class PopTalkComp : MonoBehaviour
         transform.GetComponent<RectTransform>().DOSizeDelta(minSize, 0);
         this.transform.SetAsLastSibling();
         transform.GetComponent<RectTransform>().DOSizeDelta(startSize, 0.2f);
-        if (c!=null) {
-            StopCoroutine(c);
-            c = null;
+        if (hideCoroutine!=null) {
+            StopCoroutine(hideCoroutine);
+            hideCoroutine = null;
         }
         // A new message restarts the hide countdown, so the bubble stays up delay seconds after
         // the latest line.
         if (this.gameObject.activeInHierarchy)
         {
-            c = StartCoroutine(GameObjectUtil.doWait(() => { transform.GetComponent<RectTransform>().DOSizeDelta(minSize, 0); this.gameObject.SetActive(false); }, delay));
+            hideCoroutine = StartCoroutine(GameObjectUtil.doWait(() => { transform.GetComponent<RectTransform>().DOSizeDelta(minSize, 0); this.gameObject.SetActive(false); }, delay));
         }
     }
 }

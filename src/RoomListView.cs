@@ -49,12 +49,12 @@ public class RoomListView : MonoBehaviour
         UIManager.Instance.ClearAllChild(roomListContainer);
         for (int i = 0; i < list.Count; i++)
         {
-            RoomItem temp = RoomItem.create(list[i], null);
-            temp.RoomItemOnClickAction = RoomItemOnClickAction;
-            temp.transform.SetParent(roomListContainer);
-            var tempRect = temp.GetComponent<RectTransform>();
-            tempRect.DOAnchorPos3DZ(0f, 0.2f);
-            tempRect.localRotation = Quaternion.Euler(Vector3.zero);
+            RoomItem roomItem = RoomItem.create(list[i], null);
+            roomItem.RoomItemOnClickAction = RoomItemOnClickAction;
+            roomItem.transform.SetParent(roomListContainer);
+            var roomItemRect = roomItem.GetComponent<RectTransform>();
+            roomItemRect.DOAnchorPos3DZ(0f, 0.2f);
+            roomItemRect.localRotation = Quaternion.Euler(Vector3.zero);
         }
 
         if (gameObject.activeInHierarchy)
@@ -85,8 +85,8 @@ public class RoomListView : MonoBehaviour
                     throw new Exception("房间已开始游戏");
                 }
                 Debug.Log("进入身份选择");
-                GameSelectStatusPanel ggg = (GameSelectStatusPanel) UIManager.Instance.PushPanel("gameSelectStatus");
-                ggg.roomNo = roomObj.no;
+                GameSelectStatusPanel gameSelectStatusPanel = (GameSelectStatusPanel) UIManager.Instance.PushPanel("gameSelectStatus");
+                gameSelectStatusPanel.roomNo = roomObj.no;
             }
             catch (Exception e)
             {

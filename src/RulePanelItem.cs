@@ -11,14 +11,14 @@ public class RulePanelItem : MonoBehaviour
     public Button close;
     public Button toggle;
 
-    int i = 1;
+    int page = 1;
 
     void Awake()
     {
         toggle.onClick.AddListener(() =>
         {
-            i = i == 1 ? 2 : 1;
-            image.sprite = i == 1 ? image1 : image2;
+            page = page == 1 ? 2 : 1;
+            image.sprite = page == 1 ? image1 : image2;
         });
         close.onClick.AddListener(() =>
         {

@@ -100,7 +100,7 @@ public class SelectCardPanel : BasePanel
     }
     public void setup(string title, int selectLimit, int minSize,int maxSize,Action<List<int>> callback)
     {
-        object[] objs = GlobalData.getAvalibleCard();
+        object[] objs = GlobalData.getAvailableCard();
         List<CardVO> cardList = (List<CardVO>)objs[0];
         List<int> indexList = (List<int>)objs[1];
         setup(title, selectLimit, minSize, maxSize, cardList, indexList, callback);

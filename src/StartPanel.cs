@@ -102,7 +102,7 @@ public class StartPanel : BasePanel
             else
             {
                 this.currVer = currVer;
-                updateText.text = "新版本是V" + currVer.getVersion() + "，需要消耗" + StrUtil.devide(currVer.packageLength, 1024 * 1024) +
+                updateText.text = "新版本是V" + currVer.getVersion() + "，需要消耗" + StrUtil.divide(currVer.packageLength, 1024 * 1024) +
                                   "M流量\r\n建议连接WIFI后下载";
                 updateConfirm.SetActive(true);
             }
@@ -138,7 +138,7 @@ public class StartPanel : BasePanel
         www.SendWebRequest();
         while (!www.isDone)
         {
-            loadText.text = "已经下载：" + StrUtil.devide((int)www.downloadedBytes, 1048576) + "M";
+            loadText.text = "已经下载：" + StrUtil.divide((int)www.downloadedBytes, 1048576) + "M";
             yield return null;
         }
         // A failed download is not written or installed; the update dialog comes back.
@@ -152,13 +152,13 @@ public class StartPanel : BasePanel
 
         byte[] buffer = new byte[3150];
         string dataPath = Application.persistentDataPath + "/" + DateTime.Now.Ticks + ".apk";
-        using (System.IO.Stream instrem = new System.IO.MemoryStream(www.downloadHandler.data))
+        using (System.IO.Stream inStream = new System.IO.MemoryStream(www.downloadHandler.data))
         {
             using (System.IO.Stream s = System.IO.File.Create(dataPath))
             {
                 while (true)
                 {
-                    int count = instrem.Read(buffer, 0, buffer.Length);
+                    int count = inStream.Read(buffer, 0, buffer.Length);
                     if (count > 0)
                         s.Write(buffer, 0, count);
                     else if (count <= 0)

@@ -90,9 +90,9 @@ public class StrUtil
         
     }
 
-    internal static string devide(int a, int b)
+    internal static string divide(int a, int b)
     {
-        // Same zero-divisor rule as percent; e.g. devide(2, 3) gives "0.67".
+        // Same zero-divisor rule as percent; e.g. divide(2, 3) gives "0.67".
         return "" + Math.Round((decimal)a / (decimal)b, 2);
     }
 }

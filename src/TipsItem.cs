@@ -25,7 +25,7 @@ public class TipsItem : MonoBehaviour
         Debug.Log("单例tipsitem");
     }
 
-    Coroutine testCoroutine;
+    Coroutine waitCoroutine;
 
     internal void show(string v)
     {
@@ -33,8 +33,8 @@ public class TipsItem : MonoBehaviour
         this.transform.SetAsLastSibling();
         this.text.text = v;
         // Any running timer is stopped so a new tip gets its full 3 seconds.
-        if (testCoroutine != null)
-            StopCoroutine(testCoroutine);
+        if (waitCoroutine != null)
+            StopCoroutine(waitCoroutine);
         this.gameObject.SetActive(true);
         // Zero-duration tweens instantly reset fade, position and scale. The one-second tweens
         // then fade to 0.7 and rise 100 units.
@@ -43,13 +43,13 @@ public class TipsItem : MonoBehaviour
         this.transform.DOScale(Vector3.one, 0);
         this.transform.GetComponent<Image>().DOFade(0.7f, 1);
         this.transform.GetComponent<RectTransform>().DOAnchorPosY(startPos.y + 100, 1f);
-        testCoroutine = StartCoroutine(doWait());
+        waitCoroutine = StartCoroutine(doWait());
     }
 
     internal void hide()
     {
-        if (testCoroutine != null)
-            StopCoroutine(testCoroutine);
+        if (waitCoroutine != null)
+            StopCoroutine(waitCoroutine);
         this.gameObject.SetActive(false);
     }
 

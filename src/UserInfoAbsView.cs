@@ -10,7 +10,7 @@ public class UserInfoAbsView : MonoBehaviour
     public Text chapter;
     public Text declar;
 
-    public static string t =  "这个人很懒，什么都没写...";
+    public static string defaultDeclar =  "这个人很懒，什么都没写...";
     private void Awake()
     {
     }
@@ -34,7 +34,7 @@ public class UserInfoAbsView : MonoBehaviour
         nickname.text = userVO.name;
         point.text = "" + userVO.point;
         chapter.text = userVO.chapter + "-" + userVO.section;
-        declar.text = StrUtil.isBlank(userVO.declar) ? t : userVO.declar;
+        declar.text = StrUtil.isBlank(userVO.declar) ? defaultDeclar : userVO.declar;
         gameObject.SetActive(true);
         GetComponent<CanvasGroup>().DOFade(1, 0.1f);
         
