@@ -19,7 +19,7 @@ public class AnimCardPlay : MonoBehaviour {
         PlaySound(from, to);
         Debug.Log("卡牌移动动画》》》" + this.fromStatus);
         // The mask is shown only when the move started under status 203.
-        qpMask.gameObject.SetActive(fromStatus == 203);
+        qpMask.gameObject.SetActive(fromStatus == StatusConfig.PLAYER_TURN_END);
         Vector2 fromPos = PositionGlobalData.getPos(from);
         Vector2 toPos = PositionGlobalData.getPos(to);
         fromTo(code, fromPos, toPos);

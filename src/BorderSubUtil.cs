@@ -75,7 +75,7 @@ public class BorderSubUtil
         else if (status == 299 && code.Equals("CG"))
         {
             group2Border.SetActive(true);
-        } else if (status == 203) {
+        } else if (status == StatusConfig.PLAYER_TURN_END) {
             group2Border.SetActive(true);
         }
     }

@@ -32,7 +32,7 @@ public class CardItemController : MonoBehaviour {
 
     void PlayCard(CardItemView obj,int toPlayerIndex, Action success, Action error)
     {
-        if (gameModel.PlayerStatus == 203)
+        if (gameModel.PlayerStatus == StatusConfig.PLAYER_TURN_END)
         {
             gamePlayService.removeCard(this.model.Index,success,error);
             return;
