@@ -1,4 +1,4 @@
-// J2 update, J3 login, J4 register, J27 connection loss.
+// Update, login, register, connection loss.
 namespace GameTests;
 
 using System.IO;

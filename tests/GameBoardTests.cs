@@ -1,4 +1,4 @@
-// J18-J21: the started game's board, drawing, playing and reordering, combos.
+// The started game's board, drawing, playing and reordering, combos.
 namespace GameTests;
 
 using UnityEngine;

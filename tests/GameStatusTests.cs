@@ -1,4 +1,4 @@
-// J22-J25: status dialogs and buttons, animations and messages, game over, music.
+// Status dialogs and buttons, animations and messages, game over, music.
 namespace GameTests;
 
 using UnityEngine;

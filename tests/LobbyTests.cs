@@ -1,4 +1,4 @@
-// J5-J12: the lobby (main panel, rooms, identity, adventure, chat, user panel, profile, tutorial, map story).
+// The lobby (main panel, rooms, identity, adventure, chat, user panel, profile, tutorial, map story).
 namespace GameTests;
 
 using System.Net.WebSockets;

@@ -1,4 +1,4 @@
-// J13-J17: the room. The second player is HTTP requests as their client would send them.
+// The room. The second player is HTTP requests as their client would send them.
 using System.Net.WebSockets;
 using System.Text.Json.Nodes;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-// Issue 2: the rules the jobs rest on, through project code that needs no server of its own.
+// The rules the jobs rest on, through project code that needs no server of its own.
 using System.Collections;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,4 +1,4 @@
-// Issue 4 (prefabs bound), J26 test panel, J28 scene effects, J29 Properties console.
+// Prefabs bound, the test panel, scene effects, the Properties console.
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-// Issue 3: the project's own services against the server's stand-in.
+// The project's own services against the server's stand-in.
 using Newtonsoft.Json.Linq;
 
 namespace GameTests;

@@ -1,4 +1,4 @@
-// J1: the start panel, the version check and where it leads.
+// The start panel, the version check and where it leads.
 namespace GameTests;
 
 using Xunit;
