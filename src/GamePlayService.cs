@@ -463,14 +463,14 @@ public class GamePlayService {
     /// be dropped.
     /// </summary>
     internal void jy271(List<int> indexList) {
-        string index = StrUtil.joinInt( ",", indexList );
+        string indexStr = StrUtil.joinInt( ",", indexList );
         if ( busy ) {
             return;
         }
         busy = true;
         HttpService.post("/card/jy271",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
-            .add("roomNo",GlobalData.ROOMOBJ.no).add("indexList", index ),(res) => { },(error) => {
+            .add("roomNo",GlobalData.ROOMOBJ.no).add("indexList", indexStr ),(res) => { },(error) => {
                 TipsItem.Instance.show( error );
             },() => {
                 busy = false;
@@ -478,14 +478,14 @@ public class GamePlayService {
     }
 
     internal void yj226(List<int> indexList) {
-        string index = StrUtil.joinInt( ",", indexList );
+        string indexStr = StrUtil.joinInt( ",", indexList );
         if ( busy ) {
             return;
         }
         busy = true;
         HttpService.post("/card/yj226",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
-            .add("roomNo",GlobalData.ROOMOBJ.no).add("indexList", index ),(res) => { },(error) => {
+            .add("roomNo",GlobalData.ROOMOBJ.no).add("indexList", indexStr ),(res) => { },(error) => {
                 TipsItem.Instance.show( error );
             },() => {
                 busy = false;
@@ -507,14 +507,14 @@ public class GamePlayService {
     }
 
     internal void zb228(List<int>indexList) {
-        string index = StrUtil.joinInt( ",", indexList );
+        string indexStr = StrUtil.joinInt( ",", indexList );
         if ( busy ) {
             return;
         }
         busy = true;
         HttpService.post("/card/zb228",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
-            .add("roomNo",GlobalData.ROOMOBJ.no).add("indexList", index ),(res) => { },(error) => {
+            .add("roomNo",GlobalData.ROOMOBJ.no).add("indexList", indexStr ),(res) => { },(error) => {
                 TipsItem.Instance.show( error );
             },() => {
                 busy = false;
@@ -522,14 +522,14 @@ public class GamePlayService {
     }
 
     internal void hh273(List<int> indexList) {
-        string index = StrUtil.joinInt( ",", indexList );
+        string indexStr = StrUtil.joinInt( ",", indexList );
         if ( busy ) {
             return;
         }
         busy = true;
         HttpService.post("/card/hh273",MapUtil.create()
             .add("wsid",GlobalData.USERVO.wsid)
-            .add("roomNo",GlobalData.ROOMOBJ.no).add("indexList", index ),(res) => { },(error) => {
+            .add("roomNo",GlobalData.ROOMOBJ.no).add("indexList", indexStr ),(res) => { },(error) => {
                 TipsItem.Instance.show( error );
             },() => {
                 busy = false;

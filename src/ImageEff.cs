@@ -20,8 +20,8 @@ public class ImageEff : MonoBehaviour, IBeginDragHandler, IEventSystemHandler, I
 
 
 
-    Vector2 oldops1;
-    Vector2 oldops2;
+    Vector2 oldPos1;
+    Vector2 oldPos2;
     // Start is called before the first frame update
     void Start()
     {
@@ -83,18 +83,18 @@ public class ImageEff : MonoBehaviour, IBeginDragHandler, IEventSystemHandler, I
             // A new pinch starts from where the two fingers are now.
             if (Input.GetTouch(1).phase == TouchPhase.Began)
             {
-                oldops1 = Input.GetTouch(0).position;
-                oldops2 = Input.GetTouch(1).position;
+                oldPos1 = Input.GetTouch(0).position;
+                oldPos2 = Input.GetTouch(1).position;
                 return;
             }
             //判断两根手指是否有移动
 
             if (Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(1).phase == TouchPhase.Moved)
             {
-                Vector2 newps1 = Input.GetTouch(0).position;
-                Vector2 newps2 = Input.GetTouch(1).position;
+                Vector2 newPos1 = Input.GetTouch(0).position;
+                Vector2 newPos2 = Input.GetTouch(1).position;
                 //判断两次距离
-                if (isEnlarge(oldops1, oldops2, newps1, newps2))
+                if (isEnlarge(oldPos1, oldPos2, newPos1, newPos2))
                 {
                     //放大
                     float s = this.transform.GetComponent<RectTransform>().localScale.z + 0.02f;
@@ -110,8 +110,8 @@ public class ImageEff : MonoBehaviour, IBeginDragHandler, IEventSystemHandler, I
 
                     this.transform.GetComponent<RectTransform>().localScale = new Vector3(s, s, s);
                 }
-                oldops1 = newps1;
-                oldops2 = newps2;
+                oldPos1 = newPos1;
+                oldPos2 = newPos2;
 
             }
 
